@@ -55,7 +55,7 @@ namespace Esri.ArcGISRuntime.UI
     /// <summary>
     /// Create a pointing device of the specified type.
     /// </summary>
-    public DeviceIndependentPointingDevice(PointerDeviceType type)
+    public DeviceIndependentPointingDevice(Esri.ArcGISRuntime.UI.Controls.DeviceType type)
     {
       // Only the type is set here; the button stays None and the pointer count stays zero until
       // the caller assigns them.

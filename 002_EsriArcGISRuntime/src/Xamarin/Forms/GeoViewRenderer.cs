@@ -8,6 +8,8 @@ using Esri.ArcGISRuntime.UI.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Esri.ArcGISRuntime.Xamarin.Forms.MapView), typeof(Esri.ArcGISRuntime.Xamarin.Forms.GeoViewRenderer))]
+
 namespace Esri.ArcGISRuntime.Xamarin.Forms
 {
     /// <summary>
