@@ -1,3 +1,5 @@
+using System;
+
 namespace ValdeVio
 {
     /// <summary>
@@ -19,6 +21,20 @@ namespace ValdeVio
         public static string sccappsURL = "https://appstore.county.example";
         public static string appname = "My Civic App";
         public static int MaxMinutesMobileLoginAllowed = 10080;//MaxMinutesMobileLoginAllowed = 10080 or 1 week
+
+        /// <summary>
+        /// The setting VALDEVIO_SERVICES (such as http://127.0.0.1:5080) replaces the scheme and host
+        /// of every address above; unset, the addresses stand.
+        /// </summary>
+        static Constants()
+        {
+            var services = Environment.GetEnvironmentVariable("VALDEVIO_SERVICES");
+            if (string.IsNullOrEmpty(services))
+                return;
+            foreach (var field in typeof(Constants).GetFields())
+                if (field.GetValue(null) is string url && url.StartsWith("https://"))
+                    field.SetValue(null, services.TrimEnd('/') + (url.IndexOf('/', 8) < 0 ? "" : url.Substring(url.IndexOf('/', 8))));
+        }
 
     }
 }
