@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MonkeyCache;
 using MonkeyCache.FileStore;
-using ValdeVio.Droid.Services;
 using ValdeVio.Models;
 using Newtonsoft.Json;
 using Plugin.FirebasePushNotification;

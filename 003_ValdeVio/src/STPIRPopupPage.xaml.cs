@@ -1,3 +1,4 @@
+using MonkeyCache;
 using MonkeyCache.FileStore;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using Plugin.FirebasePushNotification;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

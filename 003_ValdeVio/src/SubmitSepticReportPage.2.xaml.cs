@@ -5,7 +5,6 @@ using System.Linq;
 using System.Timers;
 
 using Esri.ArcGISRuntime;
-using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Xamarin.Forms;
 

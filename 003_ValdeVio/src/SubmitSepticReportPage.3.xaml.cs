@@ -264,7 +264,7 @@ namespace ValdeVio
         }
 
         // Take Photo - Library
-        private async void GetLibraryPhoto(PhotoId photoId)
+        private async Task GetLibraryPhoto(PhotoId photoId)
         {
             var photo = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions { PhotoSize = PhotoSize.Small });
 

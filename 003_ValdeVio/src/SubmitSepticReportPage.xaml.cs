@@ -19,6 +19,9 @@ namespace ValdeVio
         public string Tank_imageTwoData64bit { get; private set; }
         public string Leach_imageData64bit { get; private set; }
         public string Leach_imageTwoData64bit { get; private set; }
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+        System.Threading.CancellationTokenSource cts;
 
         STPIRCompanyModel STPIRcm = new STPIRCompanyModel();
 

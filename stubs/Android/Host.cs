@@ -281,7 +281,6 @@ namespace Xamarin.Forms.Platform.Android
             var end = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
             while (DateTime.UtcNow < end)
             {
-                Run(() => { });
                 var quiet = DateTime.UtcNow.Ticks - Interlocked.Read(ref lastWork);
                 if (busy?.Invoke() == true)
                     Interlocked.Exchange(ref lastWork, DateTime.UtcNow.Ticks);

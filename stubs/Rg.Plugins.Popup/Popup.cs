@@ -155,7 +155,6 @@ namespace Rg.Plugins.Popup.Services
             var page = stack[stack.Count - 1];
             stack.RemoveAt(stack.Count - 1);
             await page.DisappearAsync();
-            page.Parent = null;
             Popped?.Invoke(this, page);
         }
     }
