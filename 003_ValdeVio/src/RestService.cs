@@ -325,8 +325,8 @@ namespace ValdeVio
 
         /// <summary>
         /// Queued reports are keyed prefix_N, where N is the number of active keys containing the
-        /// prefix. For example, with "SelneRio_0" and "SelneRio_1" active, the next key is
-        /// "SelneRio_2". Because Contains is used, any key that has the prefix anywhere in it is
+        /// prefix. For example, with "MYSCCPostData_0" and "MYSCCPostData_1" active, the next key is
+        /// "MYSCCPostData_2". Because Contains is used, any key that has the prefix anywhere in it is
         /// counted too. If an earlier key has expired or been removed, N can match a key that still
         /// exists, and Add then overwrites it.
         /// </summary>
@@ -345,7 +345,7 @@ namespace ValdeVio
 
         /// <summary>
         /// Returns user-facing text in every case. When offline, on a non-success status, or on any
-        /// exception, the issue is queued under the "SelneRio" prefix. On an exception the text
+        /// exception, the issue is queued under the "MYSCCPostData" prefix. On an exception the text
         /// stays "Unable to upload data." without the note about resending.
         /// </summary>
         public async Task<string> SubmitIssueWithPhotoDataAsync(Issue iss)
@@ -359,7 +359,7 @@ namespace ValdeVio
                 if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                 {
                     outText += "Data saved locally. When internet connection is reestablished, data will be automatically resent.";
-                    SaveIssueToBarrel(iss, "SelneRio");
+                    SaveIssueToBarrel(iss, "MYSCCPostData");
                     return outText;
                 }
 
@@ -386,12 +386,12 @@ namespace ValdeVio
                     return outText;
                 }
                 outText += "Data saved locally. When internet connection is reestablished, data will be automatically resent.";
-                SaveIssueToBarrel(iss, "SelneRio");
+                SaveIssueToBarrel(iss, "MYSCCPostData");
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(@"                ERROR - SubmitIssueWithPhotoDataAsync {0}", ex.Message);
-                SaveIssueToBarrel(iss, "SelneRio");
+                SaveIssueToBarrel(iss, "MYSCCPostData");
             }
             return outText;
         }

@@ -44,7 +44,7 @@ namespace MonkeyCache.FileStore
             }
         }
 
-        string Folder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), ApplicationId, "MonkeyCacheFS");
+        string Folder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), ApplicationId, "MonkeyCacheFS");
 
         string PathOf(string key)
         {

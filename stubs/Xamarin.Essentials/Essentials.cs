@@ -52,7 +52,7 @@ namespace Xamarin.Essentials
     /// </summary>
     public static class Preferences
     {
-        static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "xamarin.essentials", "preferences.json");
+        static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "xamarin.essentials", "preferences.json");
 
         static Dictionary<string, string> Load()
         {

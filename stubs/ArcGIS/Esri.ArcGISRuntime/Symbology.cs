@@ -18,11 +18,17 @@ namespace Esri.ArcGISRuntime.Symbology
     {
         static readonly byte[] PngSignature = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A };
 
-        PictureMarkerSymbol(double width, double height)
+        PictureMarkerSymbol(byte[] image, double width, double height)
         {
+            Image = image;
             Width = width;
             Height = height;
         }
+
+        /// <summary>
+        /// The picture's bytes, as the renderer would draw them.
+        /// </summary>
+        public byte[] Image { get; }
 
         // Size on screen in device-independent pixels; at first the picture's own size.
         public double Width { get; set; }
@@ -43,7 +49,7 @@ namespace Esri.ArcGISRuntime.Symbology
             {
                 throw new ArgumentException("The stream does not hold a PNG picture.", nameof(imageStream));
             }
-            return new PictureMarkerSymbol(BigEndian(image, 16), BigEndian(image, 20));
+            return new PictureMarkerSymbol(image, BigEndian(image, 16), BigEndian(image, 20));
         }
 
         static int BigEndian(byte[] bytes, int at) => bytes[at] << 24 | bytes[at + 1] << 16 | bytes[at + 2] << 8 | bytes[at + 3];
