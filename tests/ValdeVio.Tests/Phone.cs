@@ -59,6 +59,19 @@ namespace ValdeVio.Tests
         }
 
         /// <summary>
+        /// Waits until the condition, checked off the UI thread, holds.
+        /// </summary>
+        public static bool Eventually(Func<bool> condition)
+        {
+            for (var end = DateTime.UtcNow.AddSeconds(20); DateTime.UtcNow < end; Thread.Sleep(100))
+            {
+                if (condition())
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
         /// Runs launcher commands, one a line, and returns the screen they leave.
         /// </summary>
         public static string Do(params string[] commands)
