@@ -231,7 +231,7 @@ namespace ValdeVio
 
                 // SelectedItem cannot be null here because both pickers were checked above.
                 string answer = await App.CConnectManager.SubmitIssueWithPhotoDataPedBikeAsync(
-                        iss, HTPicker.SelectedItem.ToString(), PrioPicker.SelectedItem.ToString(), Hazard.Text);
+                        iss, HTPicker.SelectedItem.ToString(), PrioPicker.SelectedItem.ToString(), Hazard.Text ?? "");
 
                 await PopupNavigation.Instance.PopAsync(true);
                 await ((Page)Parent).DisplayAlert("Uploading...", answer, "OK");
