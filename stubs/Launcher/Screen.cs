@@ -315,7 +315,7 @@ namespace Launcher
                             text.AppendLine("  " + name + "<" + (input.Text ?? "") + ">" + (input is Entry entry ? " (" + entry.Placeholder + ")" : ""));
                             break;
                         case Picker picker:
-                            text.AppendLine("  " + name + "{" + (picker.SelectedIndex < 0 ? picker.Title : Items(picker)[picker.SelectedIndex]) + "} of: " + string.Join("; ", Items(picker)));
+                            text.AppendLine("  " + name + "{" + (picker.SelectedIndex < 0 ? picker.Title : Items(picker)[picker.SelectedIndex]) + "}" + (picker.TitleColor == Color.Red ? " (title red)" : "") + " of: " + string.Join("; ", Items(picker)));
                             break;
                         case ListView list:
                             text.AppendLine("  " + name + "list:");
