@@ -155,7 +155,10 @@ namespace Launcher
                     Tap(element, target);
                     break;
                 case "type":
-                    ((InputView)element).Text = rest;
+                    if (element is DatePicker date)
+                        date.Date = DateTime.Parse(rest, CultureInfo.InvariantCulture);
+                    else
+                        ((InputView)element).Text = rest;
                     break;
                 case "enter":
                     if (element is SearchBar search)
@@ -166,7 +169,7 @@ namespace Launcher
                 case "pick":
                     var picker = (Picker)element;
                     var items = Items(picker);
-                    picker.SelectedIndex = int.TryParse(rest, out var index) ? index : items.IndexOf(items.First(i => i.Contains(rest)));
+                    picker.SelectedIndex = items.Contains(rest) ? items.IndexOf(rest) : int.TryParse(rest, out var index) ? index : items.IndexOf(items.First(i => i.Contains(rest)));
                     break;
                 case "select":
                     var list = (ListView)element;
@@ -312,10 +315,13 @@ namespace Launcher
                             text.AppendLine("  " + name + "<" + (search.Text ?? "") + "> (" + search.Placeholder + ")" + (search.IsEnabled ? "" : " disabled"));
                             break;
                         case InputView input:
-                            text.AppendLine("  " + name + "<" + (input.Text ?? "") + ">" + (input is Entry entry ? " (" + entry.Placeholder + ")" : ""));
+                            text.AppendLine("  " + name + "<" + (input.Text ?? "") + ">" + (input is Entry entry ? " (" + entry.Placeholder + ")" + Red(entry.PlaceholderColor) : ""));
                             break;
                         case Picker picker:
-                            text.AppendLine("  " + name + "{" + (picker.SelectedIndex < 0 ? picker.Title : Items(picker)[picker.SelectedIndex]) + "} of: " + string.Join("; ", Items(picker)));
+                            text.AppendLine("  " + name + "{" + (picker.SelectedIndex < 0 ? picker.Title : Items(picker)[picker.SelectedIndex]) + "}" + Red(picker.TitleColor) + " of: " + string.Join("; ", Items(picker)));
+                            break;
+                        case DatePicker date:
+                            text.AppendLine("  " + name + "[" + date.Date.ToString(date.Format, CultureInfo.InvariantCulture) + "]");
                             break;
                         case ListView list:
                             text.AppendLine("  " + name + "list:");
@@ -349,6 +355,11 @@ namespace Launcher
                 openedShown = Xamarin.Essentials.Launcher.Opened.Count;
                 return text.ToString();
             });
+        }
+
+        static string Red(Color color)
+        {
+            return color == Color.Red ? " (red)" : "";
         }
 
         static string Format(Esri.ArcGISRuntime.Mapping.Viewpoint viewpoint)
