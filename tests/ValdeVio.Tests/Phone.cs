@@ -33,7 +33,8 @@ namespace ValdeVio.Tests
                     return;
                 CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
                 Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "device"));
+                // The folder must exist, or the device's storage falls back to the working folder.
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Root, "device")).FullName);
                 var server = CountyServer.Build(new[] { "--urls", "http://127.0.0.1:0", "--data", Path.Combine(Root, "server") });
                 server.StartAsync().GetAwaiter().GetResult();
                 Services = server.Urls.First();
