@@ -121,8 +121,8 @@ namespace ValdeVio.Tests
         [Theory]
         [InlineData("Pothole", Road, "type submitterEmail a@example.org|type submitterPhone 5|type submitterDescription d", "submitterName: <Name cannot be empty!>")]
         [InlineData("Pothole", Road, Fill + "|type submitterEmail ann@|type submitterDescription d", "submitterEmail: <Email is InValid!>")]
-        [InlineData("Drainage", Aptos, Fill, "ARMPicker: {Area Require Maintenance?} (title red)")]
-        [InlineData("Bike", Road, Fill + "|type submitterDescription d|pick HTPicker Bike", "PrioPicker: {Select Priority} (title red)")]
+        [InlineData("Drainage", Aptos, Fill, "ARMPicker: {Area Require Maintenance?} (red)")]
+        [InlineData("Bike", Road, Fill + "|type submitterDescription d|pick HTPicker Bike", "PrioPicker: {Select Priority} (red)")]
         [InlineData("Syringe", SantaCruz, Fill + "|pick TrashTypePicker Sharps|pick LitterPickedUpPicker No|tap Syringe Services Program|tap Disposal Kiosk Locations",
             "submitterDescription: <Description cannot be empty!>|OPENED https://www.health-agency.example/HSAHome/|OPENED https://www.health-agency.example/Portals/7/")]
         public void EachFormStopsAtItsFirstUnmetCheck(string type, string point, string fill, string expected)
