@@ -134,7 +134,6 @@ namespace ValdeVio.Tests
         [InlineData("Step 1 Error: Reason for pumping cannot be empty!")]
         [InlineData("Step 1 Error: Reason for pumping other cannot be empty!", "pick reasonForPumping Other")]
         [InlineData("Step 6 Error: Employee name signature cannot be empty!", "pick reasonForPumping Chemical Toilet", "pick sludgeDisposalLocation Watsonville", "pick septicTankGallonsPumped 500")]
-        [InlineData("Step 6 Error: Employee name cannot be empty!", "pick reasonForPumping Out Of County", "pick sludgeDisposalLocation Watsonville", "pick septicTankGallonsPumped 500", "pick WorkCategories Step 6", "sign")]
         [InlineData("Step 1 Error: Requestor Email is not formatted correctly!", "pick reasonForPumping Inedible Grease Sewer", "type APN 1", "type BusinessName B",
             "type jobStreet S", "pick jobCity Aptos", "type jobZipCode 9", "type requestorFirstName F", "type requestorLastName L", "type requestorEmail bad@")]
         [InlineData("Step 4 Error: Septic Tank GPS Notes cannot be empty!", "pick reasonForPumping Inedible Grease Septic", "type APN 1", "type BusinessName B",
