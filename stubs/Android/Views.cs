@@ -85,20 +85,6 @@ namespace Android.Views
     }
 }
 
-namespace Android.Widget
-{
-    public class FrameLayout : Views.ViewGroup
-    {
-        public FrameLayout()
-        {
-        }
-
-        public FrameLayout(Context context) : base(context)
-        {
-        }
-    }
-}
-
 namespace Android.Runtime
 {
     public static class ResourceIdManager

@@ -3,7 +3,6 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 using Esri.ArcGISRuntime.UI.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
