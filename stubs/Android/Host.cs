@@ -24,8 +24,6 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
-
         public static void Init(Context activity, Android.OS.Bundle bundle)
         {
             Device.PlatformServices = new AndroidPlatformServices();
@@ -33,7 +31,6 @@ namespace Xamarin.Forms
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            IsInitialized = true;
         }
 
         class SystemResourcesProvider : ISystemResourcesProvider
@@ -291,21 +288,6 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
-        /// Waits until the condition, checked on the UI thread, holds.
-        /// </summary>
-        public static bool WaitFor(Func<bool> condition, int timeoutMilliseconds = 20000)
-        {
-            var end = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
-            while (DateTime.UtcNow < end)
-            {
-                if (Run(condition))
-                    return true;
-                Thread.Sleep(50);
-            }
-            return false;
-        }
-
-        /// <summary>
         /// Starts the activity marked as the main launcher among the app's assemblies.
         /// </summary>
         public static Activity StartMainLauncher()
@@ -438,11 +420,6 @@ namespace Xamarin.Forms.Platform.Android
                     renderer.Dispose();
                 }
             }
-        }
-
-        public static IVisualElementRenderer RendererOf(VisualElement view)
-        {
-            return renderers.TryGetValue(view, out var renderer) ? renderer : null;
         }
     }
 }

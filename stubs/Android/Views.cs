@@ -56,10 +56,6 @@ namespace Android.Views
         {
         }
 
-        public int ChildCount => _children.Count;
-
-        public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
-
         public void AddView(View child)
         {
             if (child == null)

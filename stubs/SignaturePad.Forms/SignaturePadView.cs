@@ -21,8 +21,6 @@ namespace SignaturePad.Forms
     {
         readonly List<Point[]> strokes = new List<Point[]>();
 
-        public IEnumerable<IEnumerable<Point>> Strokes => strokes;
-
         public bool IsBlank => strokes.Count == 0;
 
         public void AddStroke(IEnumerable<Point> points)

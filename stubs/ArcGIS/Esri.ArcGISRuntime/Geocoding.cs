@@ -51,13 +51,13 @@ namespace Esri.ArcGISRuntime.Tasks.Geocoding
 
         public async Task<IReadOnlyList<SuggestResult>> SuggestAsync(string searchText)
         {
-            var json = await AskAsync("suggest", "text", searchText).ConfigureAwait(false);
+            var json = await AskAsync("suggest", "text", searchText);
             return json["suggestions"]?.Select(s => new SuggestResult((string)s["text"])).ToList() ?? new List<SuggestResult>();
         }
 
         public async Task<IReadOnlyList<GeocodeResult>> GeocodeAsync(string searchText)
         {
-            var json = await AskAsync("findAddressCandidates", "SingleLine", searchText).ConfigureAwait(false);
+            var json = await AskAsync("findAddressCandidates", "SingleLine", searchText);
             // Candidates come in the service's spatial reference (WGS84 unless it says otherwise) and are given back in WGS84.
             var spatialReference = new SpatialReference((int?)json["spatialReference"]?["wkid"] ?? 4326);
             var results = new List<GeocodeResult>();
@@ -84,10 +84,10 @@ namespace Esri.ArcGISRuntime.Tasks.Geocoding
                 throw new ArgumentNullException(nameof(value));
             }
             var address = _serviceUri.AbsoluteUri.TrimEnd('/') + "/" + operation + "?" + parameter + "=" + Uri.EscapeDataString(value) + "&f=json";
-            using (var response = await Http.GetAsync(address).ConfigureAwait(false))
+            using (var response = await Http.GetAsync(address))
             {
                 response.EnsureSuccessStatusCode();
-                var json = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                var json = JObject.Parse(await response.Content.ReadAsStringAsync());
                 if (json["error"] != null)
                 {
                     throw new HttpRequestException("The geocoding service refused " + operation + ": " + (string)json["error"]["message"]);
