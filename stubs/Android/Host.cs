@@ -102,16 +102,7 @@ namespace Xamarin.Forms
             /// </summary>
             public Assembly[] GetAssemblies()
             {
-                foreach (var dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
-                {
-                    try
-                    {
-                        Assembly.Load(AssemblyName.GetAssemblyName(dll));
-                    }
-                    catch (Exception)
-                    {
-                    }
-                }
+                Phone.ShippedAssemblies();
                 return AppDomain.CurrentDomain.GetAssemblies();
             }
 
@@ -299,8 +290,7 @@ namespace Xamarin.Forms.Platform.Android
             }
             return Run(() =>
             {
-                var type = Directory.GetFiles(AppContext.BaseDirectory, "*.dll")
-                    .Select(TryLoad).Where(a => a != null)
+                var type = ShippedAssemblies()
                     .SelectMany(a => a.GetTypes().Where(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true))
                     .First();
                 var activity = (Activity)Activator.CreateInstance(type);
@@ -309,16 +299,23 @@ namespace Xamarin.Forms.Platform.Android
             });
         }
 
-        static Assembly TryLoad(string dll)
+        /// <summary>
+        /// Every assembly the app ships with, as an APK holds them, loaded.
+        /// </summary>
+        internal static List<Assembly> ShippedAssemblies()
         {
-            try
+            var assemblies = new List<Assembly>();
+            foreach (var dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
             {
-                return Assembly.Load(AssemblyName.GetAssemblyName(dll));
+                try
+                {
+                    assemblies.Add(Assembly.Load(AssemblyName.GetAssemblyName(dll)));
+                }
+                catch (Exception)
+                {
+                }
             }
-            catch (Exception)
-            {
-                return null;
-            }
+            return assemblies;
         }
 
         static void Loop()

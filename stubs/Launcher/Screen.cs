@@ -177,7 +177,7 @@ namespace Launcher
                     list.SelectedItem = int.TryParse(rest, out var row) ? rows[row] : rows.First(r => Describe(list, r).Contains(rest));
                     break;
                 case "check":
-                    ((CheckBox)element).IsChecked = !((CheckBox)element).IsChecked;
+                    Tap((CheckBox)element, target);
                     break;
                 default:
                     throw new ArgumentException("unknown command " + verb);
@@ -189,11 +189,6 @@ namespace Launcher
             if (element is Button button)
             {
                 ((IButtonController)button).SendClicked();
-                return;
-            }
-            if (element is CheckBox box)
-            {
-                box.IsChecked = !box.IsChecked;
                 return;
             }
             if (element is Label label && label.FormattedText != null)
