@@ -51,10 +51,10 @@ namespace ValdeVio
                 return;
             }
 
-            // The branches match on substrings and are tried in the order Chemical, Septic, Sewer.
-            // A reason containing more than one of these words is validated only by the first
-            // matching branch.
-            if (reasonForPumping.SelectedItem.ToString().Contains("Chemical"))
+            // The branches match on substrings and are tried in the order Chemical (with Out Of
+            // County, which shows the same fields), Septic, Sewer. A reason containing more than
+            // one of these words is validated only by the first matching branch.
+            if (reasonForPumping.SelectedItem.ToString().Contains("Chemical") || reasonForPumping.SelectedItem.ToString() == "Out Of County")
             {
                 if (sludgeDisposalLocation.SelectedIndex == -1)
                 {

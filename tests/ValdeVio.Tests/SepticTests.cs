@@ -113,6 +113,22 @@ namespace ValdeVio.Tests
             Assert.Empty(SavedKeys());
         }
 
+        [Fact]
+        public async System.Threading.Tasks.Task OutOfCountyJobIsSentWithTheDateItWasSavedWith()
+        {
+            Report("pick reasonForPumping Out Of County", "type DateInspection 2025-05-09", "pick sludgeDisposalLocation Watsonville",
+                "pick septicTankGallonsPumped 500", "type employeeName Cy", "tap Save Job", "type JobName County", "tap Accept Name");
+            TestPhone.Home();
+            Assert.Contains("DateInspection: [" + DateTime.Today.ToString("MM/dd/yyyy") + "]", TestPhone.Do("tap LWH"));
+            var screen = TestPhone.Do("pick SavedData County", "tap Load Data");
+            Assert.Contains("DateInspection: [05/09/2025]", screen);
+            screen = TestPhone.Do("sign", "tap Submit Report");
+            Assert.Contains("ALERT Uploading...: Successfully completed.", screen);
+
+            var report = JArray.Parse(await http.GetStringAsync(TestPhone.Services + "/appservices/api/TalbeLia/STPIRReports")).Last();
+            Assert.Equal(("Out Of County", "05-09-2025", "Cy"), ((string)report["reasonforpumping"], (string)report["dateinspection"], (string)report["employeename"]));
+        }
+
         [Theory]
         [InlineData("Chemical Toilet", "septicTankGallonsPumped signaturePhotoImage", "APN lastPumpedDate TankGPSButton")]
         [InlineData("Out Of County", "septicTankGallonsPumped signaturePhotoImage", "APN BusinessName propertyUsePicker")]
@@ -134,6 +150,7 @@ namespace ValdeVio.Tests
         [InlineData("Step 1 Error: Reason for pumping cannot be empty!")]
         [InlineData("Step 1 Error: Reason for pumping other cannot be empty!", "pick reasonForPumping Other")]
         [InlineData("Step 6 Error: Employee name signature cannot be empty!", "pick reasonForPumping Chemical Toilet", "pick sludgeDisposalLocation Watsonville", "pick septicTankGallonsPumped 500")]
+        [InlineData("Step 1 Error: Sludge Disposal Location cannot be empty!", "pick reasonForPumping Out Of County", "pick septicTankGallonsPumped 500")]
         [InlineData("Step 1 Error: Requestor Email is not formatted correctly!", "pick reasonForPumping Inedible Grease Sewer", "type APN 1", "type BusinessName B",
             "type jobStreet S", "pick jobCity Aptos", "type jobZipCode 9", "type requestorFirstName F", "type requestorLastName L", "type requestorEmail bad@")]
         [InlineData("Step 4 Error: Septic Tank GPS Notes cannot be empty!", "pick reasonForPumping Inedible Grease Septic", "type APN 1", "type BusinessName B",
