@@ -5,6 +5,8 @@ using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
 using Esri.ArcGISRuntime.Portal;
 using Esri.ArcGISRuntime.UI;
+using Esri.ArcGISRuntime.Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Xunit;
 
 namespace ValdeVio.Tests
@@ -19,27 +21,26 @@ namespace ValdeVio.Tests
             yield return new object[] { new SceneConverter() };
         }
 
-        public static IEnumerable<object[]> Conversions()
+        [Fact]
+        public void XamlTurnsAMapAddressIntoAMapAtThatAddress()
         {
-            foreach (var converter in Converters())
-            {
-                foreach (var source in new object[] { Address, new Uri(Address), new PortalItem(new Uri(Address)) })
-                {
-                    yield return new[] { converter[0], source };
-                }
-            }
+            TestPhone.Start();
+            var view = new MapView().LoadFromXaml("<MapView xmlns=\"clr-namespace:Esri.ArcGISRuntime.Xamarin.Forms;assembly=Esri.ArcGISRuntime.Xamarin.Forms\" Map=\"" + Address + "\" />");
+            Assert.Equal(new Uri(Address), view.Map.Uri);
         }
 
-        [Theory]
-        [MemberData(nameof(Conversions))]
-        public void TurnsAStringUriOrPortalItemIntoAMapOrSceneAtThatAddress(TypeConverter converter, object source)
+        [Fact]
+        public void SceneConverterTurnsAStringUriOrPortalItemIntoASceneAtThatAddress()
         {
-            Assert.True(converter.CanConvertFrom(source.GetType()));
-            var result = converter.ConvertFrom(source);
-            Assert.True(converter.CanConvertTo(result.GetType()));
-            var (uri, item) = result is Map map ? (map.Uri, map.Item) : (((Scene)result).Uri, ((Scene)result).Item);
-            Assert.Equal(new Uri(Address), uri);
-            Assert.Same(source as PortalItem, item);
+            var converter = new SceneConverter();
+            foreach (var source in new object[] { Address, new Uri(Address), new PortalItem(new Uri(Address)) })
+            {
+                Assert.True(converter.CanConvertFrom(source.GetType()));
+                var scene = (Scene)converter.ConvertFrom(source);
+                Assert.True(converter.CanConvertTo(scene.GetType()));
+                Assert.Equal(new Uri(Address), scene.Uri);
+                Assert.Same(source as PortalItem, scene.Item);
+            }
         }
 
         [Theory]
