@@ -123,6 +123,22 @@ namespace Rg.Plugins.Popup.Pages
     }
 }
 
+namespace Rg.Plugins.Popup
+{
+    public static class Popup
+    {
+        /// <summary>
+        /// The activity that popups are shown over, handed in at its start.
+        /// </summary>
+        internal static Android.Content.Context Context { get; private set; }
+
+        public static void Init(Android.Content.Context context)
+        {
+            Context = context;
+        }
+    }
+}
+
 namespace Rg.Plugins.Popup.Services
 {
     public class PopupNavigation : IPopupNavigation

@@ -170,6 +170,26 @@ namespace Xamarin.Essentials
         }
     }
 
+    public static class Platform
+    {
+        /// <summary>
+        /// The activity the device's features are asked through, handed in at its start.
+        /// </summary>
+        internal static Android.App.Activity Activity { get; private set; }
+
+        public static void Init(Android.App.Activity activity, Android.OS.Bundle bundle)
+        {
+            Activity = activity;
+        }
+
+        /// <summary>
+        /// The position is the device's own, asked without a permission request, so no request waits here.
+        /// </summary>
+        public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
+        {
+        }
+    }
+
     public static class Geolocation
     {
         /// <summary>
