@@ -128,13 +128,10 @@ namespace Rg.Plugins.Popup
     public static class Popup
     {
         /// <summary>
-        /// The activity that popups are shown over, handed in at its start.
+        /// Popups are shown over the application's MainPage, so the activity handed in at its start is not needed here.
         /// </summary>
-        internal static Android.Content.Context Context { get; private set; }
-
         public static void Init(Android.Content.Context context)
         {
-            Context = context;
         }
     }
 }

@@ -173,13 +173,10 @@ namespace Xamarin.Essentials
     public static class Platform
     {
         /// <summary>
-        /// The activity the device's features are asked through, handed in at its start.
+        /// The device's features are this stand-in's own, so the activity handed in at its start is not needed here.
         /// </summary>
-        internal static Android.App.Activity Activity { get; private set; }
-
         public static void Init(Android.App.Activity activity, Android.OS.Bundle bundle)
         {
-            Activity = activity;
         }
 
         /// <summary>
