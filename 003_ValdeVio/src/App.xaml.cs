@@ -147,8 +147,9 @@ namespace ValdeVio
                         var submitVals =
                             Barrel.Current.Get<STPIRModel>("STPIRPostData_" + i.ToString());
 
-                        CConnectManager.SubmitSTPIRWithPhotoDataAsync(submitVals, "");
+                        // Emptied before sending: a failed submission keeps the report itself.
                         Barrel.Current.Empty("STPIRPostData_" + i.ToString());
+                        await CConnectManager.SubmitSTPIRWithPhotoDataAsync(submitVals, "");
                     }
                 }
 
@@ -188,8 +189,8 @@ namespace ValdeVio
                         var submitVals =
                             Barrel.Current.Get<Issue>("MYSCCPostData_" + i.ToString());
 
-                        CConnectManager.SubmitIssueWithPhotoDataAsync(submitVals);
                         Barrel.Current.Empty("MYSCCPostData_" + i.ToString());
+                        await CConnectManager.SubmitIssueWithPhotoDataAsync(submitVals);
                     }
                 }
 
@@ -201,8 +202,8 @@ namespace ValdeVio
                         var submitVals =
                             Barrel.Current.Get<Issue>("PEDBIKEPostData_" + i.ToString());
 
-                        CConnectManager.SubmitIssueWithPhotoDataAsync(submitVals);
                         Barrel.Current.Empty("PEDBIKEPostData_" + i.ToString());
+                        await CConnectManager.SubmitIssueWithPhotoDataAsync(submitVals);
                     }
                 }
 
@@ -214,8 +215,8 @@ namespace ValdeVio
                         var submitVals =
                             Barrel.Current.Get<Issue>("SYRINGEPostData_" + i.ToString());
 
-                        CConnectManager.SubmitIssueWithPhotoDataAsync(submitVals);
                         Barrel.Current.Empty("SYRINGEPostData_" + i.ToString());
+                        await CConnectManager.SubmitIssueWithPhotoDataAsync(submitVals);
                     }
                 }
             }

@@ -295,6 +295,9 @@ namespace ValdeVio
             {
                 Debug.WriteLine(@"                ERROR - GetGISReverseGeoCodeServiceDataAsync {0}", ex.Message);
             }
+            // With no projected point there is nothing to query, and the answer stays false.
+            if (string.IsNullOrEmpty(x) || string.IsNullOrEmpty(y))
+                return sewer;
 
             uri = new Uri(Constants.gisServiceURL + "4/query?where=&text=&objectIds=&time=&geometry=" + x + "%2C" + y + "&geometryType=" + "esriGeometryPoint" + "&inSR=2227&spatialRel=" + "esriSpatialRelIntersects" + "&relationParam=&outFields=*&returnGeometry=false"
                + "&returnTrueCurves=false&maxAllowableOffset=&geometryPrecision=&outSR=&having=&returnIdsOnly=false&returnCountOnly=false&orderByFields="
@@ -324,20 +327,17 @@ namespace ValdeVio
         }
 
         /// <summary>
-        /// Queued reports are keyed prefix_N, where N is the number of active keys containing the
-        /// prefix. For example, with "MYSCCPostData_0" and "MYSCCPostData_1" active, the next key is
-        /// "MYSCCPostData_2". Because Contains is used, any key that has the prefix anywhere in it is
-        /// counted too. If an earlier key has expired or been removed, N can match a key that still
-        /// exists, and Add then overwrites it.
+        /// Queued reports are keyed prefix_N, where N is the lowest index with no active entry. For
+        /// example, with "MYSCCPostData_0" and "MYSCCPostData_1" active, the next key is
+        /// "MYSCCPostData_2"; if "MYSCCPostData_0" has expired or been removed, it is
+        /// "MYSCCPostData_0" again, so no waiting report is overwritten.
         /// </summary>
         void SaveIssueToBarrel(Issue iss, string BarrelPrefix)
         {
             int i = 0;
-            foreach (var key in Barrel.Current.GetKeys(CacheState.Active))
-            {
-                if (key.Contains(BarrelPrefix))
-                    i++;
-            }
+            var keys = Barrel.Current.GetKeys(CacheState.Active).ToList();
+            while (keys.Contains(BarrelPrefix + "_" + i.ToString()))
+                i++;
             // Each queued report expires after one day; after that it is no longer returned as
             // active.
             Barrel.Current.Add(key: BarrelPrefix + "_" + i.ToString(), data: iss, expireIn: TimeSpan.FromDays(1));

@@ -75,6 +75,19 @@ namespace ValdeVio.Tests
         }
 
         [Fact]
+        public void AReportKeptAfterAnEarlierOneExpiredOverwritesNoWaitingReport()
+        {
+            var manager = App.CConnectManager;
+            foreach (var email in new[] { "expired@example.com", "waiting@example.com" })
+                manager.SubmitIssueWithPhotoDataAsync(NewIssue(email)).Wait();
+            Barrel.Current.Add("MYSCCPostData_0", Barrel.Current.Get<Issue>("MYSCCPostData_0"), TimeSpan.FromDays(-1));
+            manager.SubmitIssueWithPhotoDataAsync(NewIssue("later@example.com")).Wait();
+            Assert.Equal(new[] { "later@example.com", "waiting@example.com" }, Kept("MYSCCPostData").Select(k => Barrel.Current.Get<Issue>(k).Email));
+            TestPhone.Do("network on");
+            Assert.True(TestPhone.Eventually(() => OnServer("waiting@example.com") && OnServer("later@example.com")));
+        }
+
+        [Fact]
         public void ASepticJobIsKeptUnderTheLowestFreeKeyResentUnderItsOwnKeyThenSent()
         {
             var manager = App.CConnectManager;
