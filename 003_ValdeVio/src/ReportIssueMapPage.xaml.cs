@@ -41,14 +41,15 @@ namespace ValdeVio
 
                 // setting up map
                 var myMap = new Esri.ArcGISRuntime.Mapping.Map(BasemapType.Streets, 36.974117, -122.030796, 13);
-                // The tap handler is attached and the search bar enabled only after the locator is
-                // created. If creation throws, the exception is swallowed and both stay inactive.
-                _geocoder = await LocatorTask.CreateAsync(_serviceUri);
                 MyMapView.GeoViewTapped += MyMapView_GeoViewTapped;
-                MySearchBar.IsEnabled = true;
 
                 // displaying map
                 MyMapView.Map = myMap;
+
+                // The search bar is enabled only after the locator is created. If creation throws,
+                // the exception is swallowed and search stays off; the map and its taps still work.
+                _geocoder = await LocatorTask.CreateAsync(_serviceUri);
+                MySearchBar.IsEnabled = true;
             }
             catch (Exception)
             {
@@ -103,9 +104,8 @@ namespace ValdeVio
                 return;
                 
             }
-            // A new page is pushed rather than popping this one. Current mapData is not passed to
-            // it.
-            await Navigation.PushAsync(new ReportIssuePage());
+            // Back to the report page that opened this one.
+            await Navigation.PopAsync();
         }
 
         /// <summary>
@@ -208,7 +208,7 @@ namespace ValdeVio
             if (issueTypeID == 3 || issueTypeID == 14 || issueTypeID == 12 || issueTypeID == 5 || issueTypeID == 13 || issueTypeID == 11 || issueTypeID == 16)
             {
                 // For these issue types, a county-maintained road skips this block and goes on to
-                // the issue type list check.
+                // the issue type list check as the county's.
                 if (agency != "CountyMaintainedRoad")
                 {
 
@@ -274,10 +274,11 @@ namespace ValdeVio
                 }
 
             }
-            else if (agency == "CountyMaintainedRoad")
+            if (agency == "CountyMaintainedRoad")
             {
 
-                // This normalises the value so the later check against "COUNTY" matches.
+                // This normalises the value, for every issue type, so the later check against
+                // "COUNTY" matches.
                 agency = "COUNTY";
 
             }

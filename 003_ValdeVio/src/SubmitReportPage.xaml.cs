@@ -39,12 +39,24 @@ namespace ValdeVio
             if (e == null)
                 return;
 
-            await Navigation.PushAsync(new ReportIssuePage());
+            // Back to the report page: the map page under this form goes too.
+            Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]);
+            await Navigation.PopAsync();
         }
 
         private async void CameraButton_Clicked(object sender, EventArgs e)
         {
-            var photo = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions());
+            MediaFile photo;
+            try
+            {
+                photo = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions());
+            }
+            catch (Exception ex)
+            {
+                // No camera, or no permission to use it.
+                await ((Page)this.Parent).DisplayAlert("Camera", ex.Message, "OK");
+                return;
+            }
 
             if (photo != null)
             {
@@ -52,8 +64,8 @@ namespace ValdeVio
                 {
                     // The bytes are copied into memory before encoding, so the upload carries
                     // base64 text rather than a stream. A new photo replaces any earlier one.
-                    photo.GetStream().CopyTo(s);
-                    photo.GetStream().Dispose();
+                    using (Stream stream = photo.GetStream())
+                        stream.CopyTo(s);
                     mloc.imageDate64bit = System.Convert.ToBase64String(s.ToArray());
                 }
                 // The preview opens a fresh stream from the media file each time the image loads,
@@ -73,8 +85,8 @@ namespace ValdeVio
             {
                 using (MemoryStream s = new MemoryStream())
                 {
-                    photo.GetStream().CopyTo(s);
-                    photo.GetStream().Dispose();
+                    using (Stream stream = photo.GetStream())
+                        stream.CopyTo(s);
                     mloc.imageDate64bit = System.Convert.ToBase64String(s.ToArray());
                 }
                 PhotoImage.Source = ImageSource.FromStream(() =>
@@ -85,37 +97,37 @@ namespace ValdeVio
         }
 
         /// <summary>
-        /// Checks run in a fixed order and stop at the first failure. The error text is written
-        /// into the field itself, so that field is no longer empty. A second tap therefore passes
-        /// its empty check, and for email the text then fails the format check.
+        /// Checks run in a fixed order and stop at the first failure. An empty field shows the error
+        /// as its red placeholder and stays empty, so a second tap stops there again; an invalid
+        /// email is replaced by the error text, which fails the format check again.
         /// </summary>
         private async void OkaySubmitIt(object sender, EventArgs e)
         {
             if (string.IsNullOrEmpty(submitterName.Text))
             {
-                submitterName.Text = "Name cannot be empty!";
-                submitterName.TextColor = Xamarin.Forms.Color.Red;
+                submitterName.Placeholder = "Name cannot be empty!";
+                submitterName.PlaceholderColor = Xamarin.Forms.Color.Red;
                 return;
             }
 
             if (string.IsNullOrEmpty(submitterEmail.Text))
             {
-                submitterEmail.Text = "Email cannot be empty!";
-                submitterEmail.TextColor = Xamarin.Forms.Color.Red;
+                submitterEmail.Placeholder = "Email cannot be empty!";
+                submitterEmail.PlaceholderColor = Xamarin.Forms.Color.Red;
                 return;
             }
 
             if (string.IsNullOrEmpty(submitterPhone.Text))
             {
-                submitterPhone.Text = "Phone cannot be empty!";
-                submitterPhone.TextColor = Xamarin.Forms.Color.Red;
+                submitterPhone.Placeholder = "Phone cannot be empty!";
+                submitterPhone.PlaceholderColor = Xamarin.Forms.Color.Red;
                 return;
             }
 
             if (string.IsNullOrEmpty(submitterDescription.Text))
             {
-                submitterDescription.Text = "Description cannot be empty!";
-                submitterDescription.TextColor = Xamarin.Forms.Color.Red;
+                submitterDescription.Placeholder = "Description cannot be empty!";
+                submitterDescription.PlaceholderColor = Xamarin.Forms.Color.Red;
                 return;
             }
 
@@ -176,8 +188,7 @@ namespace ValdeVio
 
                 string answer = await App.CConnectManager.SubmitIssueWithPhotoDataAsync(iss);
 
-                // The busy popup is popped only on success. If the upload throws, it stays pushed
-                // while the error alert shows.
+                // If the upload throws, the catch below pops the busy popup before its alert.
                 await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
 
                 // Alerts go through the parent page, which must be a Page or the cast throws.
@@ -187,6 +198,8 @@ namespace ValdeVio
 
             catch (Exception)
             {
+                if (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0)
+                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
                 await ((Page)this.Parent).DisplayAlert("Error In Upload", "Something went wrong. Please try again.", "OK");
             }
         }

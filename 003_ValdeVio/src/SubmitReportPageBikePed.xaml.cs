@@ -40,23 +40,34 @@ namespace ValdeVio
 
         private async void OnBackButtonClicked(object sender, EventArgs e)
         {
-            // The back arrow pushes a new ReportIssuePage instead of popping this page.
             if (e == null) return;
 
-            await Navigation.PushAsync(new ReportIssuePage());
+            // Back to the report page: the map page under this form goes too.
+            Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]);
+            await Navigation.PopAsync();
         }
 
         async void CameraButton_Clicked(System.Object sender, System.EventArgs e)
         {
-            var photo = await Plugin.Media.CrossMedia.Current.TakePhotoAsync(new Plugin.Media.Abstractions.StoreCameraMediaOptions());
+            Plugin.Media.Abstractions.MediaFile photo;
+            try
+            {
+                photo = await Plugin.Media.CrossMedia.Current.TakePhotoAsync(new Plugin.Media.Abstractions.StoreCameraMediaOptions());
+            }
+            catch (Exception ex)
+            {
+                // No camera, or no permission to use it.
+                await ((Page)Parent).DisplayAlert("Camera", ex.Message, "OK");
+                return;
+            }
             if (photo != null)
             {
                 using (MemoryStream s = new MemoryStream())
                 {
                     // The photo bytes are copied into mloc as Base64 before the preview is set.
                     // The upload uses this string, not the preview.
-                    photo.GetStream().CopyTo(s);
-                    photo.GetStream().Dispose();
+                    using (Stream stream = photo.GetStream())
+                        stream.CopyTo(s);
                     mloc.imageDate64bit = Convert.ToBase64String(s.ToArray());
                 }
 
@@ -76,8 +87,8 @@ namespace ValdeVio
             {
                 using (MemoryStream s = new MemoryStream())
                 {
-                    photo.GetStream().CopyTo(s);
-                    photo.GetStream().Dispose();
+                    using (Stream stream = photo.GetStream())
+                        stream.CopyTo(s);
                     mloc.imageDate64bit = Convert.ToBase64String(s.ToArray());
                 }
 
@@ -121,11 +132,11 @@ namespace ValdeVio
                     return;
                 }
 
-                // Only the first item has no separator in front of it, so only its own text is
-                // removed here.
+                // Only the first item has no separator in front of it, so its own text is removed
+                // here along with the separator that followed it.
                 if (Hazard.Text.Contains(checkBox.Text))
                 {
-                    Hazard.Text = Hazard.Text.Replace(checkBox.Text, "");
+                    Hazard.Text = Hazard.Text.Replace(checkBox.Text, "").TrimStart(',', ' ');
                 }
             }
         }
@@ -135,30 +146,30 @@ namespace ValdeVio
             //Null check
             if (string.IsNullOrEmpty(submitterName.Text))
             {
-                submitterName.Text = "Name cannot be empty!";
-                submitterName.TextColor = Color.Red;
+                submitterName.Placeholder = "Name cannot be empty!";
+                submitterName.PlaceholderColor = Color.Red;
                 return;
             }
 
             if (string.IsNullOrEmpty(submitterEmail.Text))
             {
-                submitterEmail.Text = "Email cannot be empty!";
-                submitterEmail.TextColor = Color.Red;
+                submitterEmail.Placeholder = "Email cannot be empty!";
+                submitterEmail.PlaceholderColor = Color.Red;
                 return;
             }
 
 
             if (string.IsNullOrEmpty(submitterPhone.Text))
             {
-                submitterPhone.Text = "Phone cannot be empty!";
-                submitterPhone.TextColor = Color.Red;
+                submitterPhone.Placeholder = "Phone cannot be empty!";
+                submitterPhone.PlaceholderColor = Color.Red;
                 return;
             }
 
             if (string.IsNullOrEmpty(submitterDescription.Text))
             {
-                submitterDescription.Text = "Description cannot be empty!";
-                submitterDescription.TextColor = Color.Red;
+                submitterDescription.Placeholder = "Description cannot be empty!";
+                submitterDescription.PlaceholderColor = Color.Red;
                 return;
             }
             // SelectedIndex is -1 while nothing is picked. Only the title turns red.
@@ -240,6 +251,8 @@ namespace ValdeVio
             }
             catch (Exception)
             {
+                if (PopupNavigation.Instance.PopupStack.Count > 0)
+                    await PopupNavigation.Instance.PopAsync(true);
                 await ((Page)Parent).DisplayAlert("Error In Upload", "Something went wrong. Please try again.", "OK");
             }
 

@@ -37,27 +37,38 @@ namespace ValdeVio
         async void OnBackButtonClicked(object sender, EventArgs e)
         {
             
-            // Tapping the back image pushes a new ReportIssuePage rather than popping this one.
             if(e == null)
             {
                 return;
             }
 
-            await Navigation.PushAsync(new ReportIssuePage());
+            // Back to the report page: the map page under this form goes too.
+            Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]);
+            await Navigation.PopAsync();
         }
 
 
         async void CameraButton_Clicked(object sender, EventArgs e)
         {
-            var photo = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions());
+            MediaFile photo;
+            try
+            {
+                photo = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions());
+            }
+            catch (Exception ex)
+            {
+                // No camera, or no permission to use it.
+                await ((Page)Parent).DisplayAlert("Camera", ex.Message, "OK");
+                return;
+            }
             if (photo != null)
             {
                 using (MemoryStream memory = new MemoryStream())
                 {
                     // The bytes are copied once for the Base64 upload; the preview below reopens
                     // the file through its own GetStream call each time it loads.
-                    photo.GetStream().CopyTo(memory);
-                    photo.GetStream().Dispose();
+                    using (Stream stream = photo.GetStream())
+                        stream.CopyTo(memory);
                     mloc.imageDate64bit = System.Convert.ToBase64String(memory.ToArray());
                 }
                 PhotoImage.Source = ImageSource.FromStream(() =>
@@ -73,8 +84,8 @@ namespace ValdeVio
             {
                 using (MemoryStream memory = new MemoryStream())
                 {
-                    photo.GetStream().CopyTo(memory);
-                    photo.GetStream().Dispose();
+                    using (Stream stream = photo.GetStream())
+                        stream.CopyTo(memory);
                     mloc.imageDate64bit = System.Convert.ToBase64String(memory.ToArray());
                 }
                 PhotoImage.Source = ImageSource.FromStream(() =>
@@ -89,23 +100,22 @@ namespace ValdeVio
 
             if (string.IsNullOrEmpty(submitterName.Text))
             {
-                // The error text is written into the field itself, so a second tap passes this
-                // check and sends the message as the name; the same holds for email, phone and
-                // description.
-                submitterName.Text = "Name cannot be empty!";
-                submitterName.TextColor = Color.Red;
+                // The error shows as the empty field's placeholder, so the field stays empty and a
+                // second tap stops here again; the same holds for email, phone and description.
+                submitterName.Placeholder = "Name cannot be empty!";
+                submitterName.PlaceholderColor = Color.Red;
                 return;
             }
             if (string.IsNullOrEmpty(submitterEmail.Text))
             {
-                submitterEmail.Text = "Email cannot be empty!";
-                submitterEmail.TextColor = Color.Red;
+                submitterEmail.Placeholder = "Email cannot be empty!";
+                submitterEmail.PlaceholderColor = Color.Red;
                 return;
             }
             if (string.IsNullOrEmpty(submitterPhone.Text))
             {
-                submitterPhone.Text = "Phone cannot be empty!";
-                submitterPhone.TextColor = Color.Red;
+                submitterPhone.Placeholder = "Phone cannot be empty!";
+                submitterPhone.PlaceholderColor = Color.Red;
                 return;
             }
             if(ARMPicker.SelectedIndex == -1)
@@ -125,8 +135,8 @@ namespace ValdeVio
             }
             if (string.IsNullOrEmpty(submitterDescription.Text))
             {
-                submitterDescription.Text = "Description cannot be empty!";
-                submitterDescription.TextColor = Color.Red;
+                submitterDescription.Placeholder = "Description cannot be empty!";
+                submitterDescription.PlaceholderColor = Color.Red;
                 return;
             }
 
@@ -185,8 +195,7 @@ namespace ValdeVio
             try
             {
                 await PopupNavigation.Instance.PushAsync(new BusyPopupPage(), true);
-                // The busy popup is popped only on success; on failure it stays open behind the
-                // error alert.
+                // If the upload throws, the catch below pops the busy popup before its alert.
                 string answer = await App.CConnectManager.SubmitIssueWithPhotoDataAsync(iss);
                 await PopupNavigation.Instance.PopAsync(true);
                 // Alerts are shown through the parent page, so this page must be hosted inside
@@ -198,7 +207,8 @@ namespace ValdeVio
             }
             catch(Exception)
             {
-                    
+                if (PopupNavigation.Instance.PopupStack.Count > 0)
+                    await PopupNavigation.Instance.PopAsync(true);
                 await ((Page)Parent).DisplayAlert("Error In Upload", "Something went wrong. Please try again.", "OK");
             }
 

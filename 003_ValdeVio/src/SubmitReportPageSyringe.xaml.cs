@@ -55,19 +55,31 @@ namespace ValdeVio
             if (e == null)
                 return;
 
-            await Navigation.PushAsync(new ReportIssuePage());
+            // Back to the report page: the map page under this form goes too.
+            Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]);
+            await Navigation.PopAsync();
         }
 
         private async void CameraButton_Clicked(object sender, EventArgs e)
         {
-            MediaFile photo = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions());
+            MediaFile photo;
+            try
+            {
+                photo = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions());
+            }
+            catch (Exception ex)
+            {
+                // No camera, or no permission to use it.
+                await ((Page)base.Parent).DisplayAlert("Camera", ex.Message, "OK");
+                return;
+            }
 
             if (photo != null)
             {
                 using (MemoryStream memory = new MemoryStream())
                 {
-                    photo.GetStream().CopyTo(memory);
-                    photo.GetStream().Dispose();
+                    using (Stream stream = photo.GetStream())
+                        stream.CopyTo(memory);
                     mloc.imageDate64bit = Convert.ToBase64String(memory.ToArray());
                 }
 
@@ -83,8 +95,8 @@ namespace ValdeVio
             {
                 using (MemoryStream memory = new MemoryStream())
                 {
-                    photo.GetStream().CopyTo(memory);
-                    photo.GetStream().Dispose();
+                    using (Stream stream = photo.GetStream())
+                        stream.CopyTo(memory);
                     mloc.imageDate64bit = Convert.ToBase64String(memory.ToArray());
                 }
 
@@ -124,27 +136,27 @@ namespace ValdeVio
         {
             if (string.IsNullOrEmpty(submitterName.Text))
             {
-                submitterName.Text = "Name cannot be empty!";
-                submitterName.TextColor = Color.Red;
+                submitterName.Placeholder = "Name cannot be empty!";
+                submitterName.PlaceholderColor = Color.Red;
                 return;
             }
 
             if (string.IsNullOrEmpty(submitterEmail.Text))
             {
-                submitterEmail.Text = "Email cannot be empty!";
-                submitterEmail.TextColor = Color.Red;
+                submitterEmail.Placeholder = "Email cannot be empty!";
+                submitterEmail.PlaceholderColor = Color.Red;
                 return;
             }
             if (string.IsNullOrEmpty(submitterPhone.Text))
             {
-                submitterPhone.Text = "Phone cannot be empty!";
-                submitterPhone.TextColor = Color.Red;
+                submitterPhone.Placeholder = "Phone cannot be empty!";
+                submitterPhone.PlaceholderColor = Color.Red;
                 return;
             }
             if (string.IsNullOrEmpty(submitterDescription.Text))
             {
-                submitterDescription.Text = "Description cannot be empty!";
-                submitterDescription.TextColor = Color.Red;
+                submitterDescription.Placeholder = "Description cannot be empty!";
+                submitterDescription.PlaceholderColor = Color.Red;
                 return;
             }
             if (TrashTypePicker.SelectedIndex == -1)
@@ -209,6 +221,8 @@ namespace ValdeVio
             }
             catch (Exception ex)
             {
+                if (PopupNavigation.Instance.PopupStack.Count > 0)
+                    await PopupNavigation.Instance.PopAsync(true);
                 await ((Page)base.Parent).DisplayAlert("Error In Upload", "Something went wrong. Please try again.", "OK");
             }
         }

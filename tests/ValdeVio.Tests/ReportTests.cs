@@ -21,7 +21,7 @@ namespace ValdeVio.Tests
         static string Report(string type, string point, string then)
         {
             TestPhone.Home();
-            var list = type == "Drainage" || type == "Weed" ? "ReportCountyOnlyIssueTypeList" : "ReportCountyWideIssueTypeList";
+            var list = type == "Drainage" || type == "Weed" || type == "Dead Deer" ? "ReportCountyOnlyIssueTypeList" : "ReportCountyWideIssueTypeList";
             var commands = new[] { "tap Report Issues", $"select {list} {type}", "map " + point };
             return TestPhone.Do(commands.Concat(then.Split('|', StringSplitOptions.RemoveEmptyEntries)).ToArray());
         }
@@ -105,6 +105,7 @@ namespace ValdeVio.Tests
         [InlineData("Pothole", "36.70 -122.20", "screen", "AlertTitle: Invalid Selection")] // outside the county
         [InlineData("Pothole", "36.9105 -121.757", "tap AlertLink", "City of Watsonville|OPENED http://cityofwatsonville.org")] // a road type in a city
         [InlineData("Pothole", "37.015 -122.012", "screen", "county maintained roads/areas only")] // a road type on another agency's road
+        [InlineData("Dead Deer", Road, "screen", "== MapPopupPage")] // an unincorporated-only road type on a county road
         [InlineData("Sewer Spill", "36.978 -121.985", "screen", "== MapPopupPage")] // inside a sanitation district
         [InlineData("Sewer Spill", SantaCruz, "screen", "AlertLink: http://www.cityofsantacruz.com")] // a city outside the districts
         [InlineData("Sewer Spill", "36.975 -121.953", "screen", "== MapPopupPage")] // Capitola: no district lookup
@@ -119,15 +120,17 @@ namespace ValdeVio.Tests
         }
 
         [Theory]
-        [InlineData("Pothole", Road, "type submitterEmail a@example.org|type submitterPhone 5|type submitterDescription d", "submitterName: <Name cannot be empty!>")]
+        [InlineData("Pothole", Road, "type submitterEmail a@example.org|type submitterPhone 5|type submitterDescription d", "submitterName: <> (Name cannot be empty!) (red)")]
+        [InlineData("Drainage", Aptos, "type submitterEmail a@example.org|type submitterPhone 5|pick ARMPicker Yes|pick AFPicker No|pick AOIPicker Yes|type submitterDescription d", "submitterName: <> (Name cannot be empty!) (red)")]
+        [InlineData("Bike", Road, "type submitterEmail a@example.org|type submitterPhone 5|type submitterDescription d|pick HTPicker Bike|pick PrioPicker Minor", "submitterName: <> (Name cannot be empty!) (red)")]
         [InlineData("Pothole", Road, Fill + "|type submitterEmail ann@|type submitterDescription d", "submitterEmail: <Email is InValid!>")]
         [InlineData("Drainage", Aptos, Fill, "ARMPicker: {Area Require Maintenance?} (red)")]
         [InlineData("Bike", Road, Fill + "|type submitterDescription d|pick HTPicker Bike", "PrioPicker: {Select Priority} (red)")]
         [InlineData("Syringe", SantaCruz, Fill + "|pick TrashTypePicker Sharps|pick LitterPickedUpPicker No|tap Syringe Services Program|tap Disposal Kiosk Locations",
-            "submitterDescription: <Description cannot be empty!>|OPENED https://www.health-agency.example/HSAHome/|OPENED https://www.health-agency.example/Portals/7/")]
+            "submitterDescription: <> (Description cannot be empty!) (red)|OPENED https://www.health-agency.example/HSAHome/|OPENED https://www.health-agency.example/Portals/7/")]
         public void EachFormStopsAtItsFirstUnmetCheck(string type, string point, string fill, string expected)
         {
-            var screen = Report(type, point, "tap Report Issue|" + fill + "|tap Submit Report");
+            var screen = Report(type, point, "tap Report Issue|" + fill + "|tap Submit Report|tap Submit Report");
             Assert.DoesNotContain("ALERT Uploading", screen);
             foreach (var part in expected.Split('|'))
                 Assert.Contains(part, screen);
