@@ -24,7 +24,7 @@ namespace ValdeVio
         async void OnBackButtonClicked(object sender, EventArgs e)
         {
             if (e == null) { return; }
-            await Navigation.PushAsync(new MainPage());
+            await Navigation.PopToRootAsync();
         }
 
         async void OkaySubmitIt(object sender, EventArgs e)

@@ -74,8 +74,10 @@ namespace ValdeVio
         async void OnBackButtonClicked(object sender, EventArgs e)
         {
             if (e == null) return;
-            // This pushes a new map page rather than popping back.
+            // The map page under this list gives way to a new one for the type picked here.
+            Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]);
             await Navigation.PushAsync(new IssueByTypeMapPage(selectedIssueTypeOption));
+            Navigation.RemovePage(this);
         }
 
       
@@ -83,6 +85,8 @@ namespace ValdeVio
         async void Handle_SelectedIndexChanged(object sender, EventArgs e)
         {
             var selectedTypePicker = (sender as Picker);
+            if (selectedTypePicker.SelectedItem == null)
+                return;
 
             // This assumes the picker's items are IssueTypesList, as set in OnAppearing.
             selectedIssueTypeOption = ((IssueTypesList)(selectedTypePicker.SelectedItem)).IssueType;

@@ -75,7 +75,7 @@ namespace ValdeVio
             }
             else
             {
-                await Navigation.PushAsync(new MainPage());
+                await Navigation.PopToRootAsync();
             }
         }
 
@@ -93,6 +93,9 @@ namespace ValdeVio
 
         async void Handle_SelectedIndexChanged(object sender, EventArgs e)
         {
+            // A new item list clears the selection when this page appears again.
+            if ((sender as Picker).SelectedItem == null)
+                return;
             // Stored before loading so the list view and detail popup use the newly chosen type.
             selectedIssueTypeOption = ((IssueTypesList)(sender as Picker).SelectedItem).IssueType;
             try
@@ -180,12 +183,11 @@ namespace ValdeVio
             var newIssuesList = new IssuesList();
             foreach (var item in ilist)
             {
-                // A tapped pin is matched back to its issue by text containment of the projected
-                // coordinates in the stored longitude and latitude strings; if no entry matches,
-                // an empty IssuesList is passed to the popup.
-                if (item.Longitude.ToString().Contains(clickPoint.X.ToString()))
+                // A tapped pin is matched back to its issue by the same coordinates it was drawn
+                // at; if no entry matches, an empty IssuesList is passed to the popup.
+                if (Convert.ToDouble(item.Longitude) == clickPoint.X)
                 {
-                    if (item.Latitude.ToString().Contains(clickPoint.Y.ToString()))
+                    if (Convert.ToDouble(item.Latitude) == clickPoint.Y)
                     {
                         newIssuesList = item;
                     }

@@ -31,6 +31,8 @@ namespace ValdeVio
         void OnItemSelectedIssueTypeList(object sender, SelectedItemChangedEventArgs e)
         {
             var item = (MobilesitesList)e.SelectedItem;
+            if (item == null)
+                return;
 
             // Items with no URL show an alert instead of opening the browser.
             if (!string.IsNullOrEmpty(item.URL))

@@ -55,8 +55,8 @@ namespace ValdeVio
             if (e == null)
                 return;
 
-            // This pushes a new MainPage on top of the stack instead of popping back.
-            await Navigation.PushAsync(new MainPage());
+            // Back to the main page, the root of the stack.
+            await Navigation.PopToRootAsync();
 
         }
 
@@ -67,6 +67,8 @@ namespace ValdeVio
         /// </summary>
         async void OnItemSelectedIssueTypeList(object sender, SelectedItemChangedEventArgs e)
         {
+            if (e.SelectedItem == null)
+                return;
 
             MapLoc loc = new MapLoc() { IconFile = ((IssueTypesList)e.SelectedItem).IconFile, issueTypeID = ((IssueTypesList)e.SelectedItem).ID, issueTypeName = ((IssueTypesList)e.SelectedItem).IssueType };
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -49,6 +50,23 @@ namespace ValdeVio.Tests
                 case "SetJobName": return new ValdeVio.Views.SetJobName(new SavedSTPIRModel(), company);
                 default: return (Page)Activator.CreateInstance(typeof(App).Assembly.GetType("ValdeVio." + name));
             }
+        }
+
+        [Theory]
+        [InlineData("tap Report Issues", "MainPage", 1)]
+        [InlineData("tap Report Issues|select ReportCountyWideIssueTypeList Pothole", "ReportIssuePage", 2)]
+        [InlineData("tap Report Issues|select ReportCountyWideIssueTypeList Pothole|map 36.9646 -121.9841|tap Report Issue", "ReportIssuePage", 2)]
+        [InlineData("tap View Reported Issues", "MainPage", 1)]
+        [InlineData("tap View Reported Issues|pick IssueByTypeList Pothole|tap OnItemTappedViewList|pick IssueByTypeList Weed", "IssueByTypeMapPage", 2)]
+        [InlineData("tap Check Issue Status", "MainPage", 1)]
+        [InlineData("tap LWH|pick STPIRCompanyList Harbor|type Password harbor2024|tap Log In >>", "MainPage", 1)]
+        public void EachBackButtonLeadsToItsPageAndKeepsNoPageTwice(string commands, string page, int pages)
+        {
+            TestPhone.Home();
+            Xamarin.Essentials.Preferences.Set("Last_Login", null);
+            var screen = TestPhone.Do(commands.Split('|').Append("tap OnBackButtonClicked").ToArray());
+            Assert.StartsWith("== " + page + " ==", screen);
+            Assert.Equal(pages, Phone.Run(() => Application.Current.MainPage.Navigation.NavigationStack.Count));
         }
 
         [Theory]

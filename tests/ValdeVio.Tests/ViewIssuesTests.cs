@@ -37,6 +37,7 @@ namespace ValdeVio.Tests
             screen = TestPhone.Do("tap Close", "tap OnItemTappedViewList");
             Assert.Contains("{Pothole}", screen);
             Assert.Contains("TalbeLia_UploadedPhotos/missing.png | Submission Date: | 2024-04-02 07:55 | Status: | In Progress", screen);
+            Assert.StartsWith("== IssueByTypeListPage ==", TestPhone.Do("back", "tap OnItemTappedViewList"));
             TestPhone.Do("pick IssueByTypeList Weed");
             Assert.Equal("No results: No results found", Phone.Alerts.Last());
             Assert.Contains("IssueByTypeMapPage", TestPhone.Do("tap OnBackButtonClicked").Split('\n')[0]);
