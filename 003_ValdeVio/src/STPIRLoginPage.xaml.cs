@@ -35,9 +35,11 @@ namespace ValdeVio
 
             STPIRCompanyList.ItemsSource = scmList;
 
-            if (startUpCmId != 0)
+            if (startUpCmId != 0 && scmList.Exists(m => m.STPIRCompany_ID == startUpCmId))
             {
                 STPIRCompanyModel cm = scmList.Find(m => m.STPIRCompany_ID == startUpCmId);
+                // Used once, so coming back to this page leaves the company to choose.
+                startUpCmId = 0;
 
                 STPIRCompanyList.Title = cm.Name;
                 Password.Text = cm.Password;
@@ -79,7 +81,7 @@ namespace ValdeVio
         async void OnBackButtonClicked(System.Object sender, System.EventArgs e)
         {
             if (e == null) return;
-            await Navigation.PushAsync(new MainPage());
+            await Navigation.PopToRootAsync();
         }
     }
 }

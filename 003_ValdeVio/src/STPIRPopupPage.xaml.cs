@@ -110,6 +110,8 @@ namespace ValdeVio
                     else
                     {
                         await Application.Current.MainPage.DisplayAlert("Sorry", "Failed to find the job:" + SavedDataId, "OK");
+                        await PopupNavigation.Instance.PopAsync();
+                        return;
                     }
                 }
                 {

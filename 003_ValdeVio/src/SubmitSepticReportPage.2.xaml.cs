@@ -154,6 +154,7 @@ namespace ValdeVio
 
 
                     LeachingSystemFlowbackWhilePumpingStack.IsVisible = false; // Leaching System Flowback While Pumping Stack
+                    LeachingSystemFlowbackWhilePumpingStackLine.IsVisible = false; // Keyboard Hide Line
 
 
                     LeachingSystemSignsSurfacingEffluentStackStack.IsVisible = false; // Leaching System Signs of Surfacing Effluent Stack
@@ -173,8 +174,6 @@ namespace ValdeVio
 
 
                     MozzyPrezStack.IsVisible = false; // Mosquito Fish Present Stack
-                    // MozzyPrezStackLine is set only here and in the Sale Inspection and default
-                    // branches. The two grease branches leave it as the prior selection set it.
                     MozzyPrezStackLine.IsVisible = false; // Mosquito Fish Present Stack Line
 
 
@@ -348,6 +347,7 @@ namespace ValdeVio
 
 
                     LeachingSystemFlowbackWhilePumpingStack.IsVisible = false; // Leaching System Flowback While Pumping Stack
+                    LeachingSystemFlowbackWhilePumpingStackLine.IsVisible = false; // Keyboard Hide Line
 
 
                     LeachingSystemSignsSurfacingEffluentStackStack.IsVisible = false; // Leaching System Signs of Surfacing Effluent Stack
@@ -369,6 +369,7 @@ namespace ValdeVio
 
 
                     MozzyPrezStack.IsVisible = false; // Mosquito Fish Present Stack
+                    MozzyPrezStackLine.IsVisible = false; // Mosquito Fish Present Stack Line
 
 
                     TankGPSButtonLabel.IsVisible = true; // Tank Access Lid GPS Button Label
@@ -529,9 +530,6 @@ namespace ValdeVio
 
 
                     LeachingSystemFlowbackWhilePumpingStack.IsVisible = false; // Leaching System Flowback While Pumping Stack
-                    // LeachingSystemFlowbackWhilePumpingStackLine is set only here and in the
-                    // default branch. Chemical Toilet, Out Of County, Inedible Grease Septic and
-                    // Sale Inspection leave it unchanged.
                     LeachingSystemFlowbackWhilePumpingStackLine.IsVisible = false; // Keyboard Hide Line
 
                     LeachingSystemSignsSurfacingEffluentStackStack.IsVisible = false; // Leaching System Signs of Surfacing Effluent Stack
@@ -551,6 +549,7 @@ namespace ValdeVio
 
 
                     MozzyPrezStack.IsVisible = false; // Mosquito Fish Present Stack
+                    MozzyPrezStackLine.IsVisible = false; // Mosquito Fish Present Stack Line
 
 
                     TankGPSButtonLabel.IsVisible = false; // Tank Access Lid GPS Button Label
@@ -699,6 +698,7 @@ namespace ValdeVio
 
 
                     LeachingSystemFlowbackWhilePumpingStack.IsVisible = true; // Leaching System Flowback While Pumping Stack
+                    LeachingSystemFlowbackWhilePumpingStackLine.IsVisible = true; // Keyboard Hide Line
 
 
                     LeachingSystemSignsSurfacingEffluentStackStack.IsVisible = true; // Leaching System Signs of Surfacing Effluent Stack

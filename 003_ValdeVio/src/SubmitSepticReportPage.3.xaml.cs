@@ -37,11 +37,10 @@ namespace ValdeVio
         // On Back Button Clicked
         private async void OnBackButtonClicked(object sender, EventArgs e)
         {
-            // Pushes a new MainPage rather than popping, so each press adds another page to the
-            // navigation stack.
+            // Back to the main page, the root of the stack.
             if (e == null) { return; }
 
-            await Navigation.PushAsync(new MainPage());
+            await Navigation.PopToRootAsync();
         }
 
         // Picker -- PropertyUse -- Handle_SelectedIndexChanged
@@ -234,17 +233,25 @@ namespace ValdeVio
         // Take Photo - Camera
         private async void GetCameraPhoto(PhotoId photoId)
         {
-            // PhotoSize.Small keeps the Base64 string short, since the whole image is held in a
-            // field.
-            var photo = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions { PhotoSize = PhotoSize.Small });
+            try
+            {
+                // PhotoSize.Small keeps the Base64 string short, since the whole image is held in a
+                // field.
+                var photo = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions { PhotoSize = PhotoSize.Small });
 
-            SetPhotoData(photo, photoId);
+                SetPhotoData(photo, photoId);
+            }
+            catch (Exception ex)
+            {
+                // No camera, or no permission to use it.
+                await ((Page)Parent).DisplayAlert("Camera", ex.Message, "OK");
+            }
         }
 
         private async void TankCameraButton_Clicked(object sender, EventArgs e)
         {
-            // Not awaited; GetCameraPhoto is async void, so it runs on its own and its errors are
-            // not seen here.
+            // Not awaited; GetCameraPhoto is async void, so it runs on its own and shows its own
+            // errors.
             GetCameraPhoto(PhotoId.TankPhoto1);
         }
 
@@ -316,12 +323,17 @@ namespace ValdeVio
 
                 location = await Geolocation.GetLocationAsync(request, cts.Token);
 
-                // A null result leaves the previous Latitude/Longitude untouched, so the caller
-                // writes the last known values into its fields, not zeros.
+                // A null result means no fix, and reads as 0,0 like the failures below, not as an
+                // earlier button's place.
                 if (location != null)
                 {
                     Latitude = location.Latitude;
                     Longitude = location.Longitude;
+                }
+                else
+                {
+                    Latitude = 0;
+                    Longitude = 0;
                 }
 
             }
@@ -417,10 +429,10 @@ namespace ValdeVio
         {
             var picker = (Picker)sender;
 
-            if (picker.SelectedIndex != -1)
+            if (picker.SelectedIndex != -1 && jobSiteOwnerPicker.SelectedItem?.ToString() == "Yes")
             {
-                // Any city choice overwrites the owner city, even when the job-owner picker is not
-                // "Yes", replacing whatever was typed there.
+                // A city choice is copied to the owner city only while the job-owner picker says
+                // "Yes", so an owner city typed for another place stays.
                 propertyOwnerCity.Text = jobCity.SelectedItem.ToString();
             }
         }

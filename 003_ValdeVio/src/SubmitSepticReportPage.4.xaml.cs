@@ -1523,8 +1523,7 @@ namespace ValdeVio
                 STPIRMdl.MozzyPrez = mozzyPrez.SelectedIndex == -1 ? "No" : mozzyPrez.SelectedItem.ToString();
                 STPIRMdl.FlowMeterGals = string.IsNullOrEmpty(flowMeterGals.Text) ? " " : flowMeterGals.Text;
 
-                // The busy popup covers the upload. It is popped only after
-                // SubmitSTPIRWithPhotoDataAsync returns normally.
+                // The busy popup covers the upload. If the upload throws, the catch below pops it.
                 await PopupNavigation.Instance.PushAsync(new BusyPopupPage());
                 // A new key is taken for every submit, even when an existing BarrelIndex is used
                 // instead.
@@ -1549,7 +1548,9 @@ namespace ValdeVio
             {
                 // Any exception here, whether from building the record (such as the date parse) or
                 // from the upload, gives this generic alert, and the current page stays open with
-                // its entries.
+                // its entries. A busy popup still shown is closed first.
+                if (PopupNavigation.Instance.PopupStack.Count > 0)
+                    await PopupNavigation.Instance.PopAsync();
                 await ((Page)this.Parent).DisplayAlert("Error In Upload", "Something went wrong. Please try again.", "OK");
             }
         }

@@ -46,6 +46,15 @@ namespace ValdeVio.Tests
             Assert.Contains("CompanyNameLabel: Harbor Septic Pumping", screen);
             TestPhone.Home();
             Assert.Contains("CompanyNameLabel: Harbor Septic Pumping", TestPhone.Do("tap LWH"));
+            Assert.StartsWith("== STPIRLoginPage ==", TestPhone.Do("back"));
+        }
+
+        [Fact]
+        public void ALoginOfACompanyNoLongerListedLeavesTheCompanyToChoose()
+        {
+            TestPhone.Home();
+            Preferences.Set("Last_Login", JsonConvert.SerializeObject(new { STPIRCompany_ID = 99, Name = "Gone Pumping", LoggedInDate = DateTime.Now }));
+            Assert.StartsWith("== STPIRLoginPage ==", TestPhone.Do("tap LWH"));
         }
 
         [Fact]
