@@ -117,7 +117,7 @@ namespace Esri.ArcGISRuntime.Xamarin.Forms
         MapPoint _center = new MapPoint(0, 0, SpatialReferences.WebMercator);
         double _scale = 2 * Math.PI * 6378137 / 256 / MetresPerPixel;
 
-        // XAML turns Map="address" into a map through the converter that part 002 holds (named, as 002 references this one).
+        // XAML turns Map="address" into a map through the converter that the shipped EsriArcGISRuntime assembly holds (named, as it references this one).
         [System.ComponentModel.TypeConverter("Esri.ArcGISRuntime.UI.MapConverter, EsriArcGISRuntime")]
         public Map Map
         {
