@@ -160,18 +160,17 @@ namespace ValdeVio
                         if (Barrel.Current.Exists(v))
                         {
                             //Get values on barrel to check for savedstpir and submit on new thread
-                            var storedProc = Barrel.Current.Get<SavedSTPIRModel>(v);
+                            var savedJob = Barrel.Current.Get<SavedSTPIRModel>(v);
                             
-                            SavedSTPIRModel deserializedSavedSTPIREvent = storedProc;
-                            var storedProcStringStpir = JsonConvert.SerializeObject(deserializedSavedSTPIREvent);
+                            var savedJobJson = JsonConvert.SerializeObject(savedJob);
 
                             // The JSON round trip turns a SavedSTPIRModel into an STPIRModel by
                             // matching property names; properties STPIRModel lacks are dropped.
-                            var usedStpirModel = JsonConvert.DeserializeObject<STPIRModel>(storedProcStringStpir);
+                            var usedStpirModel = JsonConvert.DeserializeObject<STPIRModel>(savedJobJson);
 
                             // The entry is removed only when the response contains "Success";
                             // otherwise it stays cached for the next reconnect.
-                            if ((await CConnectManager.SubmitSTPIRWithPhotoDataAsync(usedStpirModel, storedProc.JobName)).Contains("Success"))
+                            if ((await CConnectManager.SubmitSTPIRWithPhotoDataAsync(usedStpirModel, savedJob.JobName)).Contains("Success"))
                             {
                                 //Check if save was successful and remove barrel values
                                 Barrel.Current.Empty(v);

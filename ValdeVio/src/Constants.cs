@@ -15,8 +15,8 @@ namespace ValdeVio
         /// </summary>
         public static string TELRIRIXAppServicesFetchIssueTypes = "https://appstore.county.example/appservices/api/CitizenConnect/IssueTypes/?callback=?";
         public static string ReverseGeoLookup = "https://geocode.arcgis.com/arcgis/rest/services/World/GeocodeServer/reverseGeocode?token=YOUR_ARCGIS_TOKEN";
-        public static string GISOneserviceURL = "https://gis.county.example/arcserver/rest/services/Utilities/Geometry/GeometryServer/project?";
-        public static string GISTwoserviceURL = "https://gis.county.example/arcserver/rest/services/Geocode/AddressPoint/GeocodeServer/reverseGeocode?";
+        public static string GISGeometryServiceURL = "https://gis.county.example/arcserver/rest/services/Utilities/Geometry/GeometryServer/project?";
+        public static string GISAddressPointServiceURL = "https://gis.county.example/arcserver/rest/services/Geocode/AddressPoint/GeocodeServer/reverseGeocode?";
         public static string gisServiceURL = "https://gis.county.example/arcserver/rest/services/citizenconnect/MapServer/";
         public static string sccappsURL = "https://appstore.county.example";
         public static string appname = "My Civic App";

@@ -24,11 +24,11 @@ namespace ValdeVio
             // The busy popup stays up until the list is loaded. It is pushed and popped every time
             // the page appears, so each return to this page refetches the links.
             await PopupNavigation.Instance.PushAsync(new BusyPopupPage());
-            IssueTypeList.ItemsSource = await App.CConnectManager.GetMobilesitesListAsync();
+            LinkList.ItemsSource = await App.CConnectManager.GetMobilesitesListAsync();
             await PopupNavigation.Instance.PopAsync();
         }
 
-        void OnItemSelectedIssueTypeList(object sender, SelectedItemChangedEventArgs e)
+        void OnItemSelectedLinkList(object sender, SelectedItemChangedEventArgs e)
         {
             var item = (MobilesitesList)e.SelectedItem;
             if (item == null)
@@ -46,7 +46,7 @@ namespace ValdeVio
             if (e == null) return; // has been set to null, do not 'process' tapped event
 
             // A value of 0 means there is no recent sign-in to reuse.
-            var loginSPTIRCompanyId = 0;
+            var loginSTPIRCompanyId = 0;
             var lastLogin = Preferences.Get("Last_Login", null);
             if (!string.IsNullOrEmpty(lastLogin))
             {
@@ -63,7 +63,7 @@ namespace ValdeVio
                     // login page. Otherwise the stored entry is cleared, so the next tap starts
                     // from 0 again.
                     if (mins < Constants.MaxMinutesMobileLoginAllowed)
-                        loginSPTIRCompanyId = oLastLogin.GetValue("STPIRCompany_ID").ToObject<int>(); 
+                        loginSTPIRCompanyId = oLastLogin.GetValue("STPIRCompany_ID").ToObject<int>(); 
                     else
                         Preferences.Set("Last_Login", null);
 
@@ -72,7 +72,7 @@ namespace ValdeVio
                 {
                 }
             }
-            await Navigation.PushAsync(new STPIRLoginPage(loginSPTIRCompanyId));
+            await Navigation.PushAsync(new STPIRLoginPage(loginSTPIRCompanyId));
         }
 
         async void OnItemTappedViewReport(object sender, EventArgs e)

@@ -68,7 +68,7 @@ namespace ValdeVio
         public decimal? Longitude { get; set; }
         public string Location { get; set; }
         public string District { get; set; }
-        public string imageDate64bit { get; set; }
+        public string imageData64bit { get; set; }
     }
 
     public class AlertModel

@@ -133,8 +133,8 @@ namespace ValdeVio
 
         private async void HandleCityAddress(string agency)
         {
-            string bob = "The address you have entered is located in the City of ";
-            string suff = " You may find the contact information to report this issue on their website ";
+            string message = "The address you have entered is located in the City of ";
+            string suffix = " You may find the contact information to report this issue on their website ";
 
             // An agency that is not one of the four city strings falls through the switch and
             // shows nothing.
@@ -142,35 +142,35 @@ namespace ValdeVio
             {
                 case "CITY OF SANTA CRUZ":
                     {
-                        bob += "Santa Cruz. ";
-                        bob += suff;
+                        message += "Santa Cruz. ";
+                        message += suffix;
 
-                        await PopupNavigation.Instance.PushAsync(new AlertPopupPage(new AlertModel() { Title = "Invalid Address", Body = bob, URL = "http://www.cityofsantacruz.com" }), true);
+                        await PopupNavigation.Instance.PushAsync(new AlertPopupPage(new AlertModel() { Title = "Invalid Address", Body = message, URL = "http://www.cityofsantacruz.com" }), true);
                         break;
                     }
                 case "CITY OF WATSONVILLE":
                     {
-                        bob += "Watsonville. ";
-                        bob += suff;
+                        message += "Watsonville. ";
+                        message += suffix;
 
-                        await PopupNavigation.Instance.PushAsync(new AlertPopupPage(new AlertModel() { Title = "Invalid Address", Body = bob, URL = "http://cityofwatsonville.org" }), true);
+                        await PopupNavigation.Instance.PushAsync(new AlertPopupPage(new AlertModel() { Title = "Invalid Address", Body = message, URL = "http://cityofwatsonville.org" }), true);
 
                         break;
                     }
                 case "CITY OF SCOTTS VALLEY":
                     {
-                        bob += "Scotts Valley. ";
-                        bob += suff;
+                        message += "Scotts Valley. ";
+                        message += suffix;
 
-                        await PopupNavigation.Instance.PushAsync(new AlertPopupPage(new AlertModel() { Title = "Invalid Address", Body = bob, URL = "http://www.scottsvalley.org" }), true);
+                        await PopupNavigation.Instance.PushAsync(new AlertPopupPage(new AlertModel() { Title = "Invalid Address", Body = message, URL = "http://www.scottsvalley.org" }), true);
                         break;
                     }
                 case "CITY OF CAPITOLA":
                     {
-                        bob += "Capitola. ";
-                        bob += suff;
+                        message += "Capitola. ";
+                        message += suffix;
 
-                        await PopupNavigation.Instance.PushAsync(new AlertPopupPage(new AlertModel() { Title = "Invalid Address", Body = bob, URL = "http://www.cityofcapitola.org" }), true);
+                        await PopupNavigation.Instance.PushAsync(new AlertPopupPage(new AlertModel() { Title = "Invalid Address", Body = message, URL = "http://www.cityofcapitola.org" }), true);
                         break;
                     }
 
@@ -186,23 +186,23 @@ namespace ValdeVio
             if (agencyAndDistrictList.Count == 0)
             {
                 //Selection is not acceptable. Point is outside of the county
-                string bob = "The location you selected is outside of Lakeshire";
-                await PopupNavigation.Instance.PushAsync(new AlertPopupPage(new AlertModel() { Title = "Invalid Selection", Body = bob, URL = "" }), true);
+                string message = "The location you selected is outside of Lakeshire";
+                await PopupNavigation.Instance.PushAsync(new AlertPopupPage(new AlertModel() { Title = "Invalid Selection", Body = message, URL = "" }), true);
                 return;
             }
 
             // The first entry is read as the agency and the second as the district. A non-empty
             // result is assumed to hold both, in that order.
-            string agency = agencyAndDistrictList.ToArray()[0].ToString();
-            mapData.District = agencyAndDistrictList.ToArray()[1].ToString();
+            string agency = agencyAndDistrictList[0];
+            mapData.District = agencyAndDistrictList[1];
 
             // This popup does not return. Validation continues below, so further popups can follow
             // it.
             if (issueTypeID == 18 && agency.Contains("CITY OF SANTA CRUZ"))
             {
-                string bob = "The address you have entered is located in the City of Santa Cruz. You can also report this issue on their website: ";
+                string message = "The address you have entered is located in the City of Santa Cruz. You can also report this issue on their website: ";
 
-                await PopupNavigation.Instance.PushAsync(new AlertPopupPage(new AlertModel() { Title = "City of Santa Cruz", Body = bob, URL = "https://cosc-crsp.mendixcloud.com/p/Home" }), true);
+                await PopupNavigation.Instance.PushAsync(new AlertPopupPage(new AlertModel() { Title = "City of Santa Cruz", Body = message, URL = "https://cosc-crsp.mendixcloud.com/p/Home" }), true);
             }
             //It must be within the bounds of the county. Is it within a City or is it within the jurisdiction of the County?
             if (issueTypeID == 3 || issueTypeID == 14 || issueTypeID == 12 || issueTypeID == 5 || issueTypeID == 13 || issueTypeID == 11 || issueTypeID == 16)
@@ -216,14 +216,14 @@ namespace ValdeVio
                     // lookup returns true. Otherwise flow continues to the issue type list check.
                     if (issueTypeID == 11)
                     {
-                        bool blah = false;
-                        // For this city the lookup is skipped, so blah stays false and the point
+                        bool sewer = false;
+                        // For this city the lookup is skipped, so sewer stays false and the point
                         // is judged by the issue type list alone.
                         if (agency != "CITY OF CAPITOLA")
                         {
-                            blah = await App.CConnectManager.GetGISSanitationServiceDataAsync(lat.ToString(), lng.ToString());
+                            sewer = await App.CConnectManager.GetGISSanitationServiceDataAsync(lat.ToString(), lng.ToString());
                         }
-                        if (blah)
+                        if (sewer)
                         {
                             //Selection is City Maintained
 

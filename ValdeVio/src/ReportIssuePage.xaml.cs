@@ -46,7 +46,7 @@ namespace ValdeVio
 
             ReportCountyOnlyIssueTypeList.ItemsSource = CountyIssueTypeList;
 
-            ReportCountyWideIssueTypeList.ItemsSource = CountyWideIssueTypeList; ;
+            ReportCountyWideIssueTypeList.ItemsSource = CountyWideIssueTypeList;
 
         }
 

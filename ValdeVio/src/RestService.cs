@@ -225,7 +225,7 @@ namespace ValdeVio
             // First step of a two-call chain: project the WGS84 point into spatial reference 2227
             // using transformation 1515, because the second service is called with those projected
             // x and y.
-            var uri = new Uri(string.Format(Constants.GISOneserviceURL + "inSR=4326&outSR=2227&geometries=" + lng + "%2C" + lat + "&transformation=1515&transformForward=false&f=json", string.Empty));
+            var uri = new Uri(string.Format(Constants.GISGeometryServiceURL + "inSR=4326&outSR=2227&geometries=" + lng + "%2C" + lat + "&transformation=1515&transformForward=false&f=json", string.Empty));
             try
             {
                 var response = await client.GetAsync(uri);
@@ -248,7 +248,7 @@ namespace ValdeVio
             // Runs even if the projection step failed, in which case x and y are empty and the
             // request is "location=%2C"; that call either fails or finds no address, and the
             // default message is returned.
-            uri = new Uri(string.Format(Constants.GISTwoserviceURL + "location=" + x + "%2C" + y + "&distance=&langCode=&outSR=&returnIntersection=false&f=json", string.Empty));
+            uri = new Uri(string.Format(Constants.GISAddressPointServiceURL + "location=" + x + "%2C" + y + "&distance=&langCode=&outSR=&returnIntersection=false&f=json", string.Empty));
             try
             {
                 var response = await client.GetAsync(uri);
@@ -277,7 +277,7 @@ namespace ValdeVio
             string y = "";
             // Same projection step as the reverse geocode, so that the layer 4 query can be run in
             // spatial reference 2227 (inSR=2227 below).
-            var uri = new Uri(string.Format(Constants.GISOneserviceURL + "inSR=4326&outSR=2227&geometries=" + lng + "%2C" + lat + "&transformation=1515&transformForward=false&f=json", string.Empty));
+            var uri = new Uri(string.Format(Constants.GISGeometryServiceURL + "inSR=4326&outSR=2227&geometries=" + lng + "%2C" + lat + "&transformation=1515&transformForward=false&f=json", string.Empty));
             try
             {
                 var response = await client.GetAsync(uri);

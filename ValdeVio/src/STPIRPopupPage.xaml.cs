@@ -17,14 +17,14 @@ namespace ValdeVio
         string CompName = "";
         string CompEmail = "";
         /// <summary>
-        /// id is the barrel key or JobName of the draft to act on. cn and ce prefill the company on
-        /// a new blank report after a delete.
+        /// id is the barrel key or JobName of the draft to act on. companyName and companyEmail
+        /// prefill the company on a new blank report after a delete.
         /// </summary>
-        public STPIRPopupPage(string id, string cn,string ce)
+        public STPIRPopupPage(string id, string companyName, string companyEmail)
         {
             SavedDataId = id;
-            CompName = cn;
-            CompEmail = ce;
+            CompName = companyName;
+            CompEmail = companyEmail;
             InitializeComponent();
             Selection.Text = id;
         }
@@ -56,22 +56,22 @@ namespace ValdeVio
         /// </summary>
         string FindMyBarrelIndex()
         {
-            foreach (var ss in Barrel.Current.GetKeys(CacheState.Active))
+            foreach (var key in Barrel.Current.GetKeys(CacheState.Active))
             {
-                if (ss.Contains("STPIRPostData"))
+                if (key.Contains("STPIRPostData"))
                 {
-                    if (ss == SavedDataId)
+                    if (key == SavedDataId)
                     {
-                        return ss;
+                        return key;
                     }
-                    else if (ss.Contains("STPIRPostDataJobName"))
+                    else if (key.Contains("STPIRPostDataJobName"))
                     {
-                        if (Barrel.Current.Exists(ss))
+                        if (Barrel.Current.Exists(key))
                         {
-                            var tt = Barrel.Current.Get<SavedSTPIRModel>(ss);
-                            if (tt.JobName == SavedDataId)
+                            var savedJob = Barrel.Current.Get<SavedSTPIRModel>(key);
+                            if (savedJob.JobName == SavedDataId)
                             {
-                                return ss;
+                                return key;
                             }
                         }
                     }
@@ -94,13 +94,13 @@ namespace ValdeVio
                     {
                         if (index.Contains("STPIRPostDataJobName"))
                         {
-                            var tt = Barrel.Current.Get<SavedSTPIRModel>(index);
+                            var savedJob = Barrel.Current.Get<SavedSTPIRModel>(index);
                             // The JSON round trip copies the saved draft's fields into a plain
                             // STPIRModel that the submission page can take.
-                            sm = JsonConvert.DeserializeObject<STPIRModel>(JsonConvert.SerializeObject(tt));
+                            sm = JsonConvert.DeserializeObject<STPIRModel>(JsonConvert.SerializeObject(savedJob));
                             // For job-named drafts, the report page gets the stored JobName; for
                             // other keys it gets the barrel key itself.
-                            JobName = ((SavedSTPIRModel)tt).JobName;
+                            JobName = savedJob.JobName;
                         }
                         else
                         {
@@ -142,8 +142,8 @@ namespace ValdeVio
             try
             {
                 STPIRCompanyModel scm = new STPIRCompanyModel();
-                scm.Name = CompName; ;
-                scm.Email = CompEmail; ;
+                scm.Name = CompName;
+                scm.Email = CompEmail;
                 // If no key matches, index is null and Empty is called with it; any exception it
                 // throws is caught below.
                 string index = FindMyBarrelIndex();

@@ -66,7 +66,7 @@ namespace ValdeVio
                     // base64 text rather than a stream. A new photo replaces any earlier one.
                     using (Stream stream = photo.GetStream())
                         stream.CopyTo(s);
-                    mloc.imageDate64bit = System.Convert.ToBase64String(s.ToArray());
+                    mloc.imageData64bit = System.Convert.ToBase64String(s.ToArray());
                 }
                 // The preview opens a fresh stream from the media file each time the image loads,
                 // because the stream above was already consumed.
@@ -87,7 +87,7 @@ namespace ValdeVio
                 {
                     using (Stream stream = photo.GetStream())
                         stream.CopyTo(s);
-                    mloc.imageDate64bit = System.Convert.ToBase64String(s.ToArray());
+                    mloc.imageData64bit = System.Convert.ToBase64String(s.ToArray());
                 }
                 PhotoImage.Source = ImageSource.FromStream(() =>
                 {
@@ -152,7 +152,7 @@ namespace ValdeVio
 
             // With no camera or library photo, the embedded NoImage.jpg is sent instead, so Photo
             // is never empty in the upload.
-            if (string.IsNullOrEmpty(mloc.imageDate64bit))
+            if (string.IsNullOrEmpty(mloc.imageData64bit))
             {
                 var assembly = typeof(SubmitReportPage).GetTypeInfo().Assembly;
                 using (Stream stream = assembly.GetManifestResourceStream("ValdeVio.Images.NoImage.jpg"))
@@ -162,7 +162,7 @@ namespace ValdeVio
                     // A single Read call is trusted to fill the whole buffer. The length is cast
                     // to Int32, so a resource over 2 GB would overflow Convert.ToInt32.
                     stream.Read(buffer, 0, length);
-                    mloc.imageDate64bit = System.Convert.ToBase64String(buffer);
+                    mloc.imageData64bit = System.Convert.ToBase64String(buffer);
                 }
             }
 
@@ -177,7 +177,7 @@ namespace ValdeVio
                 Location = mloc.Location,
                 Latitude = mloc.Latitude,
                 Longitude = mloc.Longitude,
-                Photo = mloc.imageDate64bit,
+                Photo = mloc.imageData64bit,
                 District = mloc.District
             };
 

@@ -68,7 +68,7 @@ namespace ValdeVio
                     // The upload uses this string, not the preview.
                     using (Stream stream = photo.GetStream())
                         stream.CopyTo(s);
-                    mloc.imageDate64bit = Convert.ToBase64String(s.ToArray());
+                    mloc.imageData64bit = Convert.ToBase64String(s.ToArray());
                 }
 
                 // The lambda calls GetStream on every load, so the image source reads from a new
@@ -89,7 +89,7 @@ namespace ValdeVio
                 {
                     using (Stream stream = photo.GetStream())
                         stream.CopyTo(s);
-                    mloc.imageDate64bit = Convert.ToBase64String(s.ToArray());
+                    mloc.imageData64bit = Convert.ToBase64String(s.ToArray());
                 }
 
                 PhotoImage.Source = ImageSource.FromStream(() =>
@@ -204,7 +204,7 @@ namespace ValdeVio
             }
 
             //Empty Image
-            if (string.IsNullOrEmpty(mloc.imageDate64bit))
+            if (string.IsNullOrEmpty(mloc.imageData64bit))
             {
                 Assembly assembly = GetType().GetTypeInfo().Assembly;
 
@@ -215,7 +215,7 @@ namespace ValdeVio
                     // The embedded placeholder image is read whole into the array, so the report
                     // always carries a photo string even when the user never picked one.
                     stream.Read(arr, 0, (int)length);
-                    mloc.imageDate64bit = Convert.ToBase64String(arr);
+                    mloc.imageData64bit = Convert.ToBase64String(arr);
                 }
             }
 
@@ -231,7 +231,7 @@ namespace ValdeVio
                 Location = mloc.Location,
                 Latitude = mloc.Latitude,
                 Longitude = mloc.Longitude,
-                Photo = mloc.imageDate64bit,
+                Photo = mloc.imageData64bit,
                 District = mloc.District
             };
             try

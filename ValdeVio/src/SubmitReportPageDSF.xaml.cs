@@ -69,7 +69,7 @@ namespace ValdeVio
                     // the file through its own GetStream call each time it loads.
                     using (Stream stream = photo.GetStream())
                         stream.CopyTo(memory);
-                    mloc.imageDate64bit = System.Convert.ToBase64String(memory.ToArray());
+                    mloc.imageData64bit = System.Convert.ToBase64String(memory.ToArray());
                 }
                 PhotoImage.Source = ImageSource.FromStream(() =>
                 {
@@ -86,7 +86,7 @@ namespace ValdeVio
                 {
                     using (Stream stream = photo.GetStream())
                         stream.CopyTo(memory);
-                    mloc.imageDate64bit = System.Convert.ToBase64String(memory.ToArray());
+                    mloc.imageData64bit = System.Convert.ToBase64String(memory.ToArray());
                 }
                 PhotoImage.Source = ImageSource.FromStream(() =>
                 {
@@ -162,7 +162,7 @@ namespace ValdeVio
             }
             // When no photo was taken or picked, the embedded NoImage.jpg is sent instead, so
             // Photo is never empty on upload.
-            if (string.IsNullOrEmpty(mloc.imageDate64bit))
+            if (string.IsNullOrEmpty(mloc.imageData64bit))
             {
                 var assembly = GetType().GetTypeInfo().Assembly;
                 using (var stream = assembly.GetManifestResourceStream(@"ValdeVio.Images.NoImage.jpg"))
@@ -172,7 +172,7 @@ namespace ValdeVio
                     // A single Read call is trusted to fill the whole buffer; the length is cast
                     // to int, so a resource over 2 GB would not fit.
                     stream.Read(bytes, 0, (int)len);
-                    mloc.imageDate64bit = System.Convert.ToBase64String(bytes);
+                    mloc.imageData64bit = System.Convert.ToBase64String(bytes);
                 }
 
             }
@@ -187,7 +187,7 @@ namespace ValdeVio
                 Location = mloc.Location,
                 Latitude = mloc.Latitude,
                 Longitude = mloc.Longitude,
-                Photo = mloc.imageDate64bit,
+                Photo = mloc.imageData64bit,
                 District = mloc.District
 
             };

@@ -80,7 +80,7 @@ namespace ValdeVio
                 {
                     using (Stream stream = photo.GetStream())
                         stream.CopyTo(memory);
-                    mloc.imageDate64bit = Convert.ToBase64String(memory.ToArray());
+                    mloc.imageData64bit = Convert.ToBase64String(memory.ToArray());
                 }
 
                 PhotoImage.Source = ImageSource.FromStream(() => { return photo.GetStream(); });
@@ -97,7 +97,7 @@ namespace ValdeVio
                 {
                     using (Stream stream = photo.GetStream())
                         stream.CopyTo(memory);
-                    mloc.imageDate64bit = Convert.ToBase64String(memory.ToArray());
+                    mloc.imageData64bit = Convert.ToBase64String(memory.ToArray());
                 }
 
                 PhotoImage.Source = ImageSource.FromStream(() => { return photo.GetStream(); });
@@ -180,7 +180,7 @@ namespace ValdeVio
                 return;
             }
 
-            if (string.IsNullOrEmpty(mloc.imageDate64bit))
+            if (string.IsNullOrEmpty(mloc.imageData64bit))
             {
                 using (Stream stream = GetType().GetTypeInfo().Assembly.GetManifestResourceStream("ValdeVio.Images.NoImage.jpg"))
                 {
@@ -190,7 +190,7 @@ namespace ValdeVio
 
                     stream.Read(imgbyte, 0, (int)length);
 
-                    mloc.imageDate64bit = Convert.ToBase64String(imgbyte);
+                    mloc.imageData64bit = Convert.ToBase64String(imgbyte);
 
                 }
             }
@@ -206,7 +206,7 @@ namespace ValdeVio
                 Location = mloc.Location,
                 Latitude = mloc.Latitude,
                 Longitude = mloc.Longitude,
-                Photo = mloc.imageDate64bit,
+                Photo = mloc.imageData64bit,
                 District = mloc.District
             };
 

@@ -25,7 +25,7 @@ namespace ValdeVio
             // Each repairs-completed flag defaults to "No". It becomes "Yes" only when an item is
             // selected and its text contains "Yes", so an unselected picker counts as "No".
             string tankRepairs = "No";
-            string leachElltRepairs = "No";
+            string ellsTeesRepairs = "No";
             string tankTopLidsRepairs = "No";
             string tankSideBottomRepairs = "No";
             string bafflesRepairs = "No";
@@ -38,7 +38,7 @@ namespace ValdeVio
             }
             if (SepticEllsTeesRepairsCompleted.SelectedIndex != -1 && SepticEllsTeesRepairsCompleted.SelectedItem.ToString().Contains("Yes"))
             {
-                leachElltRepairs = "Yes";
+                ellsTeesRepairs = "Yes";
             }
             if (TankTopLidsRepairsCompleted.SelectedIndex != -1 && TankTopLidsRepairsCompleted.SelectedItem.ToString().Contains("Yes"))
             {
@@ -107,7 +107,7 @@ namespace ValdeVio
                     CondOfTankRepairsRecommCompleted = tankRepairs,
                     CondSepticEllsTees = condSepticEllsTees.SelectedIndex == -1 ? "" : condSepticEllsTees.SelectedItem.ToString(),
                     CondSepticEllsTeesRepairsRecomm = string.IsNullOrEmpty(condSepticEllsTeesRepairsRecomm.Text) ? "" : condSepticEllsTeesRepairsRecomm.Text,
-                    CondSepticEllsTeesRepairsRecommCompleted = leachElltRepairs,
+                    CondSepticEllsTeesRepairsRecommCompleted = ellsTeesRepairs,
                     CondTankTopLids = condTankTopLids.SelectedIndex == -1 ? "" : condTankTopLids.SelectedItem.ToString(),
                     CondTankTopLidsRepairsRecomm = string.IsNullOrEmpty(condOfTankTopLidsRepairsRecomm.Text) ? "" : condOfTankTopLidsRepairsRecomm.Text,
                     CondTankTopLidsRepairsRecommCompleted = tankTopLidsRepairs,

@@ -83,9 +83,9 @@ namespace ValdeVio.Tests
         [Fact]
         public async Task AnUnreachableServerGivesEmptyListsAndTheDefaultAddress()
         {
-            var (service, project) = (Constants.serviceURL, Constants.GISOneserviceURL);
+            var (service, project) = (Constants.serviceURL, Constants.GISGeometryServiceURL);
             Constants.serviceURL = "http://127.0.0.1:9/appservices/";
-            Constants.GISOneserviceURL = "http://127.0.0.1:9/project?";
+            Constants.GISGeometryServiceURL = "http://127.0.0.1:9/project?";
             try
             {
                 Assert.Empty(await rest.GetMobilesitesListDataAsync());
@@ -93,7 +93,7 @@ namespace ValdeVio.Tests
             }
             finally
             {
-                (Constants.serviceURL, Constants.GISOneserviceURL) = (service, project);
+                (Constants.serviceURL, Constants.GISGeometryServiceURL) = (service, project);
             }
         }
     }

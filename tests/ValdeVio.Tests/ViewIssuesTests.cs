@@ -18,9 +18,9 @@ namespace ValdeVio.Tests
         public void ALinkOpensInTheBrowserAndOneWithoutAddressShowsAnAlert()
         {
             TestPhone.Home();
-            TestPhone.Do("select IssueTypeList Library");
+            TestPhone.Do("select LinkList Library");
             Assert.Equal("https://library.county.example/catalog", Xamarin.Essentials.Launcher.Opened.Last().ToString());
-            TestPhone.Do("select IssueTypeList Emergency");
+            TestPhone.Do("select LinkList Emergency");
             Assert.Contains("URL is empty", Phone.Alerts.Last());
         }
 
