@@ -13,7 +13,7 @@ namespace ValdeVio
               nameof(AspectRatio),
               typeof(double),
               typeof(AspectRatioContainer),
-              default(double) == 0d ? 1 : default(double),
+              1d,
               BindingMode.OneWay,
               null);
 

@@ -37,8 +37,7 @@ namespace ValdeVio
                     // Handle_SelectedIndexChanged also fetches and prefixes the issues for this
                     // type.
                     IssueByTypeList.SelectedIndex = x;
-                    var il = await App.CConnectManager.GetIssuesByTypeListDataAsync(issueTypesListPage[x].ID.ToString());
-                    ilist = il;
+                    ilist = await App.CConnectManager.GetIssuesByTypeListDataAsync(issueTypesListPage[x].ID.ToString());
                 }
 
             }

@@ -64,7 +64,7 @@ namespace ValdeVio
                 return;
             }
 
-            if (!((STPIRCompanyModel)STPIRCompanyList.SelectedItem).Password.ToString().Equals(Password.Text))
+            if (!((STPIRCompanyModel)STPIRCompanyList.SelectedItem).Password.Equals(Password.Text))
             {
                 await ((Page)this.Parent).DisplayAlert("Password Check", "No Match", "OK");
                 await Navigation.PushAsync(new MainPage());

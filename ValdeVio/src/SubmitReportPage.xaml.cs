@@ -183,8 +183,7 @@ namespace ValdeVio
 
             try
             {
-                var bb = new BusyPopupPage();
-                await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(bb, true);
+                await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new BusyPopupPage(), true);
 
                 string answer = await App.CConnectManager.SubmitIssueWithPhotoDataAsync(iss);
 

@@ -13,13 +13,8 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using MonkeyCache.FileStore;
 using System.IO;
 using Plugin.InputKit.Shared.Controls;
-using Plugin.Media;
-using Plugin.Media.Abstractions;
-using Newtonsoft.Json;
-using System.Net.Http;
 using Rg.Plugins.Popup.Services;
 
 namespace ValdeVio
@@ -70,7 +65,7 @@ namespace ValdeVio
             catch (Exception ex)
             {
                 // No camera, or no permission to use it.
-                await ((Page)base.Parent).DisplayAlert("Camera", ex.Message, "OK");
+                await ((Page)Parent).DisplayAlert("Camera", ex.Message, "OK");
                 return;
             }
 
@@ -216,14 +211,14 @@ namespace ValdeVio
                 await PopupNavigation.Instance.PushAsync(new BusyPopupPage(), true);
                 string answer = await App.CConnectManager.SubmitIssueWithPhotoDataSyringeAsync(iss, TrashTypePicker.SelectedItem.ToString(), LitterPickedUpPicker.SelectedItem.ToString());
                 await PopupNavigation.Instance.PopAsync(true);
-                await ((Page)base.Parent).DisplayAlert("Uploading...", answer, "OK");
+                await ((Page)Parent).DisplayAlert("Uploading...", answer, "OK");
                 await Navigation.PushAsync(new ReportIssuePage());
             }
             catch (Exception ex)
             {
                 if (PopupNavigation.Instance.PopupStack.Count > 0)
                     await PopupNavigation.Instance.PopAsync(true);
-                await ((Page)base.Parent).DisplayAlert("Error In Upload", "Something went wrong. Please try again.", "OK");
+                await ((Page)Parent).DisplayAlert("Error In Upload", "Something went wrong. Please try again.", "OK");
             }
         }
 

@@ -312,7 +312,6 @@ namespace ValdeVio
 
             try
             {
-                var location = new Location();
                 // The fix must arrive within 10 seconds at best accuracy; a timeout or
                 // cancellation lands in one of the catch blocks below.
                 var request = new GeolocationRequest(GeolocationAccuracy.Best, TimeSpan.FromSeconds(10));
@@ -321,7 +320,7 @@ namespace ValdeVio
                 // token.
                 cts = new CancellationTokenSource();
 
-                location = await Geolocation.GetLocationAsync(request, cts.Token);
+                var location = await Geolocation.GetLocationAsync(request, cts.Token);
 
                 // A null result means no fix, and reads as 0,0 like the failures below, not as an
                 // earlier button's place.

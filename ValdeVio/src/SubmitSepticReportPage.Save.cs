@@ -175,8 +175,7 @@ namespace ValdeVio
                         long length = stream.Length;
                         Byte[] streamByteArray = new Byte[length];
                         stream.Read(streamByteArray, 0, (int)length);
-                        string base64String = System.Convert.ToBase64String(streamByteArray);
-                        EmployeeSigImageData64bit = base64String;
+                        EmployeeSigImageData64bit = System.Convert.ToBase64String(streamByteArray);
                     }
                 }
 
@@ -200,10 +199,9 @@ namespace ValdeVio
                 // name happens there, not on this page.
                 await PopupNavigation.Instance.PushAsync(new ValdeVio.Views.SetJobName(stpirModelWithName,STPIRcm));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // The exception is discarded, so the user sees only the generic message below.
-                _ = ex;
                 // The alert is shown through the parent page, so this page must be hosted inside a
                 // Page when saving.
                 await ((Page)Parent).DisplayAlert("Error In Saving", "Something went wrong. Please try again.", "OK");

@@ -80,39 +80,19 @@ namespace ValdeVio
                 // The stream factory decodes the base64 text every time the image source opens a
                 // stream, so each open gets a new MemoryStream. Invalid base64 throws at that
                 // point, not in the constructor.
-                tankPhotoImage.Source = ImageSource.FromStream(() =>
-                {
-                    var b64 = sm.STPIRtankImage;
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(b64));
-                    return ms;
-                });
+                tankPhotoImage.Source = ImageSource.FromStream(() => new MemoryStream(Convert.FromBase64String(sm.STPIRtankImage)));
             }
             if (!String.IsNullOrEmpty(sm.STPIRtankImageTwo))
             {
-                tankPhotoImageTwo.Source = ImageSource.FromStream(() =>
-                {
-                    var b64 = sm.STPIRtankImageTwo;
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(b64));
-                    return ms;
-                });
+                tankPhotoImageTwo.Source = ImageSource.FromStream(() => new MemoryStream(Convert.FromBase64String(sm.STPIRtankImageTwo)));
             }
             if (!String.IsNullOrEmpty(sm.STPIRleachImage))
             {
-                leachFieldPhotoImage.Source = ImageSource.FromStream(() =>
-                {
-                    var b64 = sm.STPIRleachImage;
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(b64));
-                    return ms;
-                });
+                leachFieldPhotoImage.Source = ImageSource.FromStream(() => new MemoryStream(Convert.FromBase64String(sm.STPIRleachImage)));
             }
             if (!String.IsNullOrEmpty(sm.STPIRleachImageTwo))
             {
-                leachFieldPhotoImageTwo.Source = ImageSource.FromStream(() =>
-                {
-                    var b64 = sm.STPIRleachImageTwo;
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(b64));
-                    return ms;
-                });
+                leachFieldPhotoImageTwo.Source = ImageSource.FromStream(() => new MemoryStream(Convert.FromBase64String(sm.STPIRleachImageTwo)));
             }
 
             int count = 0;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Globalization;
 using Esri.ArcGISRuntime.Mapping;
 using Esri.ArcGISRuntime.Portal;
-using Item = Esri.ArcGISRuntime.Portal.Item;
 
 namespace Esri.ArcGISRuntime.UI
 {
@@ -68,7 +67,7 @@ namespace Esri.ArcGISRuntime.UI
             // Checked after the Uri cases; any other type, including null, goes to the base
             // converter, which throws NotSupportedException.
             if (value is PortalItem)
-                return new Map((PortalItem)value as Item);
+                return new Map((PortalItem)value);
             return base.ConvertFrom(context, culture, value);
         }
 
