@@ -95,12 +95,12 @@ namespace ValdeVio
                             // The buffer is sized from the stream length and cast to int for Read.
                             // The whole buffer is then Base64-encoded.
                             long lengthSignatureStream = memorystreamSignature.Length;
-                            byte[] inputSignatureStream = new byte[lengthSignatureStream];
-                            memorystreamSignature.Read(inputSignatureStream, 0, (int)lengthSignatureStream);
+                            byte[] signatureBytes = new byte[lengthSignatureStream];
+                            memorystreamSignature.Read(signatureBytes, 0, (int)lengthSignatureStream);
                             // Base64 turns every 3 bytes into 4 characters. For example, a
                             // 3,000-byte PNG becomes a 4,000-character string for
                             // EmployeeSignatureImage.
-                            signatureResults = Convert.ToBase64String(inputSignatureStream);
+                            signatureResults = Convert.ToBase64String(signatureBytes);
                         }
                     }
                 }
@@ -276,9 +276,9 @@ namespace ValdeVio
                             // Same signature export as in the Chemical branch. The encoded string
                             // is kept in signatureResults for the report.
                             long lengthSignatureStream = memorystreamSignature.Length;
-                            byte[] inputSignatureStream = new byte[lengthSignatureStream];
-                            memorystreamSignature.Read(inputSignatureStream, 0, (int)lengthSignatureStream);
-                            signatureResults = Convert.ToBase64String(inputSignatureStream);
+                            byte[] signatureBytes = new byte[lengthSignatureStream];
+                            memorystreamSignature.Read(signatureBytes, 0, (int)lengthSignatureStream);
+                            signatureResults = Convert.ToBase64String(signatureBytes);
                         }
                     }
                 }
@@ -396,9 +396,9 @@ namespace ValdeVio
                             // Same signature export as in the other branches. Only the last
                             // successful encode is kept.
                             long lengthSignatureStream = memorystreamSignature.Length;
-                            byte[] inputSignatureStream = new byte[lengthSignatureStream];
-                            memorystreamSignature.Read(inputSignatureStream, 0, (int)lengthSignatureStream);
-                            signatureResults = Convert.ToBase64String(inputSignatureStream);
+                            byte[] signatureBytes = new byte[lengthSignatureStream];
+                            memorystreamSignature.Read(signatureBytes, 0, (int)lengthSignatureStream);
+                            signatureResults = Convert.ToBase64String(signatureBytes);
                         }
                     }
                 }
@@ -906,9 +906,9 @@ namespace ValdeVio
                                 // after the employee name check, whereas the Chemical, Septic and
                                 // Sewer branches check the name after reading the signature.
                                 long lengthSignatureStream = memorystreamSignature.Length;
-                                byte[] inputSignatureStream = new byte[lengthSignatureStream];
-                                memorystreamSignature.Read(inputSignatureStream, 0, (int)lengthSignatureStream);
-                                signatureResults = Convert.ToBase64String(inputSignatureStream);
+                                byte[] signatureBytes = new byte[lengthSignatureStream];
+                                memorystreamSignature.Read(signatureBytes, 0, (int)lengthSignatureStream);
+                                signatureResults = Convert.ToBase64String(signatureBytes);
                             }
                         }
                     }
@@ -1388,9 +1388,9 @@ namespace ValdeVio
                             {
                                 // Same signature export as in the other branches.
                                 long lengthSignatureStream = memorystreamSignature.Length;
-                                byte[] inputSignatureStream = new byte[lengthSignatureStream];
-                                memorystreamSignature.Read(inputSignatureStream, 0, (int)lengthSignatureStream);
-                                signatureResults = Convert.ToBase64String(inputSignatureStream);
+                                byte[] signatureBytes = new byte[lengthSignatureStream];
+                                memorystreamSignature.Read(signatureBytes, 0, (int)lengthSignatureStream);
+                                signatureResults = Convert.ToBase64String(signatureBytes);
                             }
                         }
                     }
